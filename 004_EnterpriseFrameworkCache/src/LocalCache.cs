@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+
+namespace Enterprise.Framework.Cache
+{
+    class LocalCache<TCacheObject> : ICache<TCacheObject>
+         where TCacheObject : class
+    {
+        private IDictionary<String, TCacheObject> Dictionary = new Dictionary<String, TCacheObject>();
+
+        #region ICache Members
+
+        /// <summary>
+        /// Replaces any existing entry, so inserting a duplicate key never throws.
+        /// </summary>
+        public void Insert(string key, TCacheObject value)
+        {
+            lock (Dictionary)
+            {
+                if (Dictionary.ContainsKey(key))
+                    Dictionary.Remove(key);
+                Dictionary.Add(key, value);
+            }
+        }
+
+        /// <summary>
+        /// Reads without the lock, so a read racing an Insert or Remove may see the dictionary
+        /// mid-change; a missing key returns null.
+        /// </summary>
+        public TCacheObject Get(string key)
+        {
+            if (Dictionary.ContainsKey(key))
+                return Dictionary[key];
+            else
+                return default(TCacheObject);
+        }
+
+        public void Remove(string key)
+        {
+            lock (Dictionary)
+            {
+                if (Dictionary.ContainsKey(key))
+                    Dictionary.Remove(key);
+            }
+        }
+
+        public Boolean KeyExists(string key)
+        {
+            return Dictionary.ContainsKey(key);
+        }
+
+        #endregion
+    }
+}

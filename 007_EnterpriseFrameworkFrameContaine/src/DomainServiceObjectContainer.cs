@@ -1,0 +1,13 @@
+using Enterprise.Framework.Core.Container;
+using Enterprise.Framework.Frame.Architecture;
+
+namespace Enterprise.Framework.Frame.Container
+{
+    /// <summary>
+    /// Shared container that accepts only types implementing IDomainServiceObject.
+    /// </summary>
+    public class DomainServiceObjectContainer : ApplicationObjectContainer<IDomainServiceObject, DomainServiceObjectContainer>
+    {
+
+    }
+}
