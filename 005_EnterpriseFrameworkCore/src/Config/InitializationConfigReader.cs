@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Configuration;
+using System.Xml;
+
+using Enterprise.Framework.Core.Common;
+
+namespace Enterprise.Framework.Core.Config
+{
+    /// <summary>
+    /// 系统初始化配置项
+    /// </summary>
+    internal class InitializationConfigReader : IConfigurationSectionHandler
+    {
+        #region -- ConfigurationSectionHandler Members --
+
+        internal static string SectionName = "Enterprise.Initialization";
+
+        public object Create(object parent, object configContext, XmlNode section)
+        {
+            lock (typeof(InitializationConfigReader))
+            {
+                TypeInfo _Info;
+                IList<TypeInfo> _InitList = new List<TypeInfo>();
+                foreach (XmlNode node in section.ChildNodes)
+                {
+                    if (node.NodeType == XmlNodeType.Element && node.Name == "Initialization")
+                    {
+                        _Info = new TypeInfo();
+                        _Info.TypeName = node.Attributes["ImplClass"].Value.Trim();
+                        _Info.AssemblyName = node.Attributes["Assembly"].Value.Trim();
+
+                        _InitList.Add(_Info);
+                    }
+                }
+
+                return _InitList;
+            }
+        }
+
+        #endregion
+
+        private static IList<TypeInfo> _InitSettings;
+        /// <summary>
+        /// 初始化配置项（按配置文件中的顺序）
+        /// </summary>
+        public static IList<TypeInfo> InitSettings
+        {
+            get
+            {
+                if (_InitSettings == null)
+                {
+                    _InitSettings = ConfigurationSettings.GetConfig(SectionName) as IList<TypeInfo>;
+
+                    // 当配置文件中没有对 <Enterprise.Initialization /> 进行定义时
+                    if (_InitSettings == null)
+                        _InitSettings = new List<TypeInfo>();
+                }
+
+                return _InitSettings;
+            }
+        }
+    }
+}

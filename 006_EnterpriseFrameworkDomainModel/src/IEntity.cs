@@ -1,0 +1,9 @@
+namespace Enterprise.Framework.DomainModel
+{
+    /// <summary>
+    /// 实体标识接口
+    /// </summary>
+    public interface IEntity
+    {
+    }
+}
