@@ -11,7 +11,6 @@ namespace NBlock.MVCControl.Grid
     using System.Web.Mvc.Html;
     using System.Web.Script.Serialization;
     using NBlock.Core;
-    using NBlock.MVCControl.Nav;
     using EfSearchModel;
     using EfSearchModel.Model;
     using EfSearchModel.Extensions;

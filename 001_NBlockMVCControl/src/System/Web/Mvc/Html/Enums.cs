@@ -22,8 +22,9 @@ namespace System.Web.Mvc.Html
     public enum GridButtonType
     {
         /// <summary>
-        /// Values start at 1, so default(GridButtonType), which is 0, matches no named member.
+        /// Normal is 0, default(GridButtonType): a button whose type was never set is a plain button.
         /// </summary>
+        Normal=0,
         Add=1,
         Edit=2,
         Delete=3,

@@ -1,0 +1,135 @@
+// Stand-in for Ninject, which no registry here serves: modules, a kernel that binds services to
+// types in transient or singleton scope, and resolution for an MVC IDependencyResolver. The
+// resolving itself (constructor injection, lifetimes) is handed on to the Unity container.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ninject.Modules;
+using Unity;
+using Unity.Lifetime;
+
+namespace Ninject
+{
+    public interface IKernel
+    {
+        BindingSyntax<TService> Bind<TService>();
+
+        void Load(params NinjectModule[] modules);
+
+        T Get<T>();
+
+        /// <summary>The first binding of the type, a self-bound concrete class, or null.</summary>
+        object TryGet(Type service);
+
+        /// <summary>Every binding of the type, in binding order.</summary>
+        IEnumerable<object> GetAll(Type service);
+    }
+
+    public class BindingSyntax<TService>
+    {
+        private readonly StandardKernel _Kernel;
+        private readonly string _Name;
+        private Type _Implementation = typeof(TService);
+
+        internal BindingSyntax(StandardKernel kernel, string name)
+        {
+            _Kernel = kernel;
+            _Name = name;
+            _Kernel.Register(typeof(TService), _Implementation, _Name, new TransientLifetimeManager());
+        }
+
+        public BindingSyntax<TService> To<TImplementation>() where TImplementation : TService
+        {
+            _Implementation = typeof(TImplementation);
+            return InTransientScope();
+        }
+
+        public BindingSyntax<TService> InTransientScope()
+        {
+            _Kernel.Register(typeof(TService), _Implementation, _Name, new TransientLifetimeManager());
+            return this;
+        }
+
+        public BindingSyntax<TService> InSingletonScope()
+        {
+            _Kernel.Register(typeof(TService), _Implementation, _Name, new ContainerControlledLifetimeManager());
+            return this;
+        }
+    }
+
+    public class StandardKernel : IKernel
+    {
+        private readonly IUnityContainer _Container = new UnityContainer();
+        private readonly Dictionary<Type, List<string>> _Bindings = new Dictionary<Type, List<string>>();
+
+        public StandardKernel(params NinjectModule[] modules)
+        {
+            Load(modules);
+        }
+
+        public void Load(params NinjectModule[] modules)
+        {
+            foreach (var module in modules)
+            {
+                module.Kernel = this;
+                module.Load();
+            }
+        }
+
+        public BindingSyntax<TService> Bind<TService>()
+        {
+            List<string> names;
+            lock (_Bindings)
+            {
+                if (!_Bindings.TryGetValue(typeof(TService), out names))
+                    _Bindings[typeof(TService)] = names = new List<string>();
+                names.Add(typeof(TService).FullName + "#" + names.Count);
+            }
+            return new BindingSyntax<TService>(this, names.Last());
+        }
+
+        internal void Register(Type service, Type implementation, string name, ITypeLifetimeManager lifetime)
+        {
+            _Container.RegisterType(service, implementation, name, lifetime);
+        }
+
+        public T Get<T>()
+        {
+            object instance = TryGet(typeof(T));
+            if (instance == null)
+                throw new InvalidOperationException("No binding of " + typeof(T).FullName);
+            return (T)instance;
+        }
+
+        public object TryGet(Type service)
+        {
+            List<string> names;
+            lock (_Bindings)
+                _Bindings.TryGetValue(service, out names);
+            if (names != null)
+                return _Container.Resolve(service, names[0]);
+            if (service.IsClass && !service.IsAbstract && service != typeof(string))
+                return _Container.Resolve(service, null);
+            return null;
+        }
+
+        public IEnumerable<object> GetAll(Type service)
+        {
+            List<string> names;
+            lock (_Bindings)
+                _Bindings.TryGetValue(service, out names);
+            return (names ?? new List<string>()).Select(name => _Container.Resolve(service, name)).ToList();
+        }
+    }
+}
+
+namespace Ninject.Modules
+{
+    /// <summary>A set of bindings, loaded into a kernel.</summary>
+    public abstract class NinjectModule
+    {
+        public IKernel Kernel { get; internal set; }
+
+        public abstract void Load();
+    }
+}
