@@ -1,0 +1,1 @@
+<%@ Application Inherits="NBlock.Web.Tests.TestApplication" Language="C#" %>
