@@ -500,7 +500,7 @@ namespace NBlock.MVCControl.Grid
 
             if (column.ColumnSettings.ColumnSearchControlType != null)
             {
-                if (column.ColumnSettings.ColumnSearchControlType == SearchControlType.TextBox && !string.IsNullOrEmpty(column.ColumnSettings.ColumnEnumKey))
+                if (column.ColumnSettings.ColumnSearchControlType == SearchControlType.DropDownList && !string.IsNullOrEmpty(column.ColumnSettings.ColumnEnumKey))
                 {
                     var enumListItem = DependencyResolver.Current.GetService<IEnumService>().GetEnumDataSource(column.ColumnSettings.ColumnEnumKey);
                     enumListItem.Insert(0, new SelectListItem() { Text = "<请选择>", Value = "" });
