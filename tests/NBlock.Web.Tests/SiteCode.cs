@@ -5,6 +5,9 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using NBlock.Core;
+using NBlock.Core.ORM;
+using NBlock.MVCControl;
+using NBlock.MVCControl.Filters;
 using Ninject;
 
 namespace NBlock.Web.Tests
@@ -13,6 +16,7 @@ namespace NBlock.Web.Tests
     public class TestApplication : HttpApplication
     {
         public static IKernel Kernel;
+        public static readonly System.IO.StringWriter TraceLog = new System.IO.StringWriter();
 
         protected void Application_Start()
         {
@@ -20,6 +24,8 @@ namespace NBlock.Web.Tests
             Kernel = new StandardKernel();
             Kernel.Bind<IEnumService>().To<EnumService>().InSingletonScope();
             DependencyResolver.SetResolver(new NinjectResolver(Kernel));
+            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(TraceLog));
+            System.Diagnostics.Trace.AutoFlush = true;
         }
     }
 
@@ -36,5 +42,28 @@ namespace NBlock.Web.Tests
         public ActionResult Index() { return Content("home"); }
 
         public ActionResult Show(string id) { return View(id, Person.Sample(1)); }
+
+        public ActionResult Trace() { return Content(TestApplication.TraceLog.ToString()); }
+
+        public ActionResult Bind(nbPageInfo pageInfo, nbSearchCondition where)
+        {
+            return Json(new { pageInfo.PageIndex, pageInfo.PageSize, pageInfo.SortName, pageInfo.SortOrder, pageInfo.Keywords, pageInfo.SearchData,
+                pageInfo.ColKey, pageInfo.ColsInfo, pageInfo.SummaryItems, where.Items }, JsonRequestBehavior.AllowGet);
+        }
+
+        public ActionResult People(nbPageInfo pageInfo)
+        {
+            var people = Enumerable.Range(1, 5).Select(Person.Sample).ToList();
+            var page = new Pageable<Person> { Page = people.Skip(pageInfo.PageIndex * pageInfo.PageSize).Take(pageInfo.PageSize).AsQueryable(), Total = people.Count,
+                Summary = new Dictionary<string, object> { { "Salary", 6002.5m } } };
+            return Json(pageInfo.ToGridData(page), JsonRequestBehavior.AllowGet);
+        }
+
+        public ActionResult Message() { return Json(AjaxMessage.Successful.SetData(5), JsonRequestBehavior.AllowGet); }
+
+        public ActionResult Upload() { return new FileUploadJsonResult { Data = new AjaxMessage { Msg = "ok" }, JsonRequestBehavior = JsonRequestBehavior.AllowGet }; }
+
+        [AjaxException]
+        public ActionResult Fail(string message) { throw new InvalidOperationException(message); }
     }
 }
