@@ -1,9 +1,10 @@
 // Stand-in for Ninject, which no registry here serves: modules, a kernel that binds services to
-// types in transient or singleton scope, and resolution for an MVC IDependencyResolver. The
+// types in transient, singleton or request scope, and resolution for an MVC IDependencyResolver. The
 // resolving itself (constructor injection, lifetimes) is handed on to the Unity container.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
 using Ninject.Modules;
 using Unity;
 using Unity.Lifetime;
@@ -55,12 +56,21 @@ namespace Ninject
             _Kernel.Register(typeof(TService), _Implementation, _Name, new ContainerControlledLifetimeManager());
             return this;
         }
+
+        /// <summary>One instance per web request, kept in the request's HttpContext.Items.</summary>
+        public BindingSyntax<TService> InRequestScope()
+        {
+            InTransientScope();
+            _Kernel.RequestScoped.Add(_Name);
+            return this;
+        }
     }
 
     public class StandardKernel : IKernel
     {
         private readonly IUnityContainer _Container = new UnityContainer();
         private readonly Dictionary<Type, List<string>> _Bindings = new Dictionary<Type, List<string>>();
+        internal readonly HashSet<string> RequestScoped = new HashSet<string>();
 
         public StandardKernel(params NinjectModule[] modules)
         {
@@ -107,7 +117,7 @@ namespace Ninject
             lock (_Bindings)
                 _Bindings.TryGetValue(service, out names);
             if (names != null)
-                return _Container.Resolve(service, names[0]);
+                return Resolve(service, names[0]);
             if (service.IsClass && !service.IsAbstract && service != typeof(string))
                 return _Container.Resolve(service, null);
             return null;
@@ -118,7 +128,18 @@ namespace Ninject
             List<string> names;
             lock (_Bindings)
                 _Bindings.TryGetValue(service, out names);
-            return (names ?? new List<string>()).Select(name => _Container.Resolve(service, name)).ToList();
+            return (names ?? new List<string>()).Select(name => Resolve(service, name)).ToList();
+        }
+
+        private object Resolve(Type service, string name)
+        {
+            if (!RequestScoped.Contains(name))
+                return _Container.Resolve(service, name);
+            var items = HttpContext.Current.Items;
+            string key = "Ninject.RequestScope:" + name;
+            if (!items.Contains(key))
+                items[key] = _Container.Resolve(service, name);
+            return items[key];
         }
     }
 }

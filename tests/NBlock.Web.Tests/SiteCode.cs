@@ -23,6 +23,9 @@ namespace NBlock.Web.Tests
             RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Index", id = UrlParameter.Optional });
             Kernel = new StandardKernel();
             Kernel.Bind<IEnumService>().To<EnumService>().InSingletonScope();
+            Kernel.Bind<NBlock.Core.ORM.EF.DbContextBase>().To<ShopContext>().InRequestScope();
+            Kernel.Bind<NBlock.Core.ORM.EF.DbContextBase>().To<AuditContext>().InRequestScope();
+            SiteContext.CreateDatabase();
             DependencyResolver.SetResolver(new NinjectResolver(Kernel));
             System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(TraceLog));
             System.Diagnostics.Trace.AutoFlush = true;
