@@ -62,8 +62,8 @@ namespace NBlock.Components.Excel
             throw new ExcelException(string.Format("找不到指定Key（{0}）的注册信息，请到数据导入管理核对是否已经注册！", excelKey));
         }
         /// <summary>
-        /// Repeating blocks are read before the single cells. Every row read here goes into the
-        /// "default" table, whatever the block's DetailName is.
+        /// Repeating blocks are read before the single cells. Each block's rows go into the table
+        /// named by its DetailName, "default" for the block without a name.
         /// </summary>
         public ExcelData Import(HttpPostedFileBase excelFile, string excelKey)
         {
@@ -82,7 +82,7 @@ namespace NBlock.Components.Excel
                 // yield no cells.
                 for (; index <= sheet.LastRowNum; index++)
                 {
-                    string startValue = GetCellValue(sheet, index, item.StartColIndex);
+                    string startValue = GetCellValue(sheet.GetRow(index), item.StartColIndex);
                     // EndCode is never set by GetTemplate, so it is null. Equals(null) is then
                     // false, and the loop always runs to the sheet's last row.
                     if (startValue.Equals(item.EndCode, StringComparison.CurrentCultureIgnoreCase))
@@ -102,16 +102,15 @@ namespace NBlock.Components.Excel
                     // A row is only kept if at least one of its mapped cells had a non-empty
                     // value.
                     if (row.Cells.Count > 0)
-                        excelData.AddRow(row);
+                        excelData.AddRow(row, item.DetailName);
                 }
             }
 
             foreach (var item in excelTemplate.Once.Cells)
             {
                 CellInfo cellInfo = item;
-                // This overload reads StringCellValue directly, so a single cell that is numeric
-                // or a date may throw instead of being converted.
-                string value = GetCellValue(sheet, cellInfo.RowIndex, cellInfo.ColIndex);
+                // The row overload converts numeric, date and boolean cells to text.
+                string value = GetCellValue(sheet.GetRow(cellInfo.RowIndex), cellInfo.ColIndex);
                 if (!string.IsNullOrEmpty(value))
                 {
                     // Add throws if two single cells share one FieldName.
@@ -156,9 +155,8 @@ namespace NBlock.Components.Excel
             }
             ISheet sheet = workbook.GetSheetAt(0);
             int rows = sheet.LastRowNum;
-            // Uses < LastRowNum, which is zero-based, so the template's final row is never
-            // scanned.
-            for (int index = 0; index < rows; index++)
+            // LastRowNum is zero-based, so <= scans the template's final row too.
+            for (int index = 0; index <= rows; index++)
             {
                 var row = sheet.GetRow(index);
                 if (row == null)
@@ -248,9 +246,9 @@ namespace NBlock.Components.Excel
                 {
                     switch (cell.CellType)
                     {
-                        case CellType.BOOLEAN://如果是boolean类型
+                        case CellType.Boolean://如果是boolean类型
                             return cell.BooleanCellValue.ToString();
-                        case CellType.NUMERIC://数字类型
+                        case CellType.Numeric://数字类型
                             if (DateUtil.IsCellDateFormatted(cell))//日期类型
                             {
                                 return cell.DateCellValue.ToString();

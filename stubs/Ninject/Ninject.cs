@@ -95,7 +95,11 @@ namespace Ninject
                     _Bindings[typeof(TService)] = names = new List<string>();
                 names.Add(typeof(TService).FullName + "#" + names.Count);
             }
-            return new BindingSyntax<TService>(this, names.Last());
+            string name = names.Last();
+            // The first binding also answers the unnamed requests that constructor injection makes.
+            if (names.Count == 1)
+                _Container.RegisterFactory(typeof(TService), null, (container, type, n) => Resolve(type, name), new TransientLifetimeManager());
+            return new BindingSyntax<TService>(this, name);
         }
 
         internal void Register(Type service, Type implementation, string name, ITypeLifetimeManager lifetime)

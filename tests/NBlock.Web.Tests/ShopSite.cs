@@ -26,6 +26,22 @@ namespace NBlock.Web.Tests
         public string Text { get; set; }
     }
 
+    /// <summary>
+    /// CHARINDEX(find, text[, start]), 1-based and 0 when not found, which the EF6 SQLite provider
+    /// asks for string Contains and which plain SQLite lacks.
+    /// </summary>
+    [SQLiteFunction(Name = "CHARINDEX", Arguments = -1, FuncType = FunctionType.Scalar)]
+    public class CharIndexFunction : SQLiteFunction
+    {
+        public override object Invoke(object[] args)
+        {
+            if (args[0] == null || args[1] == null || args[0] is DBNull || args[1] is DBNull)
+                return null;
+            int start = args.Length > 2 ? Math.Max(Convert.ToInt32(args[2]) - 1, 0) : 0;
+            return ((string)args[1]).IndexOf((string)args[0], start, StringComparison.Ordinal) + 1;
+        }
+    }
+
     public abstract class SiteContext : DbContextBase
     {
         /// <summary>Every context made, with its connection, so a test can see what became of them.</summary>
@@ -43,6 +59,7 @@ namespace NBlock.Web.Tests
 
         public static void CreateDatabase()
         {
+            SQLiteFunction.RegisterFunction(typeof(CharIndexFunction));
             Database.SetInitializer<ShopContext>(null);
             Database.SetInitializer<AuditContext>(null);
             using (var connection = new SQLiteConnection("Data Source=" + DatabasePath))
@@ -51,6 +68,13 @@ namespace NBlock.Web.Tests
                 using (var command = new SQLiteCommand("CREATE TABLE Product (Id INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, Price NUMERIC);"
                     + "CREATE TABLE AuditEntry (Id INTEGER PRIMARY KEY AUTOINCREMENT, Text TEXT);", connection))
                     command.ExecuteNonQuery();
+            }
+            using (var shop = new ShopContext())
+            {
+                shop.Products.Add(new Product { Name = "apple", Price = 3 });
+                shop.Products.Add(new Product { Name = "pear", Price = 5 });
+                shop.Products.Add(new Product { Name = "pineapple", Price = 12 });
+                shop.SaveChanges();
             }
         }
 

@@ -21,7 +21,7 @@ namespace NBlock.Web.Tests
         protected void Application_Start()
         {
             RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Index", id = UrlParameter.Optional });
-            Kernel = new StandardKernel();
+            Kernel = new StandardKernel(new NBlock.Components.Excel.RegisterService(), new NBlock.EFSearchAdapter.RegisterService());
             Kernel.Bind<IEnumService>().To<EnumService>().InSingletonScope();
             Kernel.Bind<NBlock.Core.ORM.EF.DbContextBase>().To<ShopContext>().InRequestScope();
             Kernel.Bind<NBlock.Core.ORM.EF.DbContextBase>().To<AuditContext>().InRequestScope();

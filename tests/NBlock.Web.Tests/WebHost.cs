@@ -26,6 +26,11 @@ namespace NBlock.Web.Tests
     {
         public Response Send(string verb, string page, string query, string contentType, byte[] body)
         {
+            if (page.Contains("?"))
+            {
+                query = page.Substring(page.IndexOf('?') + 1);
+                page = page.Substring(0, page.IndexOf('?'));
+            }
             var writer = new StringWriter();
             var request = new TestWorkerRequest(page, query ?? "", writer, verb, contentType, body);
             HttpRuntime.ProcessRequest(request);
