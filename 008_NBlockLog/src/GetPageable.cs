@@ -6,7 +6,7 @@ using MongoDB.Driver;
 using MongoDB.Driver.Builders;
 using NBlock.Core;
 using NBlock.Core.ORM;
-using  NBlock.MVCExtensions;
+using NBlock.MVCControl;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 

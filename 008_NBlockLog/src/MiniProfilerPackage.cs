@@ -3,7 +3,6 @@ using System.Linq;
 using System.Web.Mvc;
 using Microsoft.Web.Infrastructure.DynamicModuleHelper;
 using StackExchange.Profiling;
-using StackExchange.Profiling.Helpers;
 using StackExchange.Profiling.MVCHelpers;
 using StackExchange.Profiling.SqlFormatters;
 

@@ -6,7 +6,7 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using NBlock.Core;
 using NBlock.Core.ORM;
-using NBlock.MVCExtensions;
+using NBlock.MVCControl;
 using StackExchange.Profiling;
 using StackExchange.Profiling.Data;
 using StackExchange.Profiling.Storage;

@@ -10,6 +10,8 @@ using NBlock.MVCControl;
 using NBlock.MVCControl.Filters;
 using Ninject;
 
+[assembly: PreApplicationStartMethod(typeof(NBlock.Log.MiniProfilerPackage), "PreStart")]
+
 namespace NBlock.Web.Tests
 {
     /// <summary>The test site's application: the default route and a resolver over the Ninject kernel.</summary>
@@ -26,6 +28,7 @@ namespace NBlock.Web.Tests
             Kernel.Bind<NBlock.Core.ORM.EF.DbContextBase>().To<ShopContext>().InRequestScope();
             Kernel.Bind<NBlock.Core.ORM.EF.DbContextBase>().To<AuditContext>().InRequestScope();
             SiteContext.CreateDatabase();
+            NBlock.Log.MiniProfilerPackage.PostStart();
             DependencyResolver.SetResolver(new NinjectResolver(Kernel));
             System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(TraceLog));
             System.Diagnostics.Trace.AutoFlush = true;
