@@ -1,0 +1,1 @@
+<%@ Application Inherits="BackEnd.Example.ExampleApplication" Language="C#" %>
