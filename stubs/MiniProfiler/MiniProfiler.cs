@@ -28,18 +28,14 @@ namespace StackExchange.Profiling
             public static IStorage Storage { get; set; }
         }
 
-        public MiniProfiler(string name, ProfileLevel level)
+        public MiniProfiler(string name)
         {
             Id = Guid.NewGuid();
-            Level = level;
-            Started = DateTime.UtcNow;
             Root = new Timing(this, null, name);
             Head = Root;
         }
 
         public Guid Id { get; private set; }
-        public ProfileLevel Level { get; private set; }
-        public DateTime Started { get; private set; }
         public Timing Root { get; private set; }
 
         /// <summary>The step now running; new steps and SQL go under it.</summary>
@@ -61,7 +57,7 @@ namespace StackExchange.Profiling
             var context = HttpContext.Current;
             if (context == null)
                 return null;
-            var profiler = new MiniProfiler(context.Request.Url.OriginalString, level);
+            var profiler = new MiniProfiler(context.Request.Url.OriginalString);
             context.Items[ItemKey] = profiler;
             return profiler;
         }
@@ -175,19 +171,13 @@ namespace StackExchange.Profiling.Data
 
 namespace StackExchange.Profiling.SqlFormatters
 {
+    /// <summary>How the profiler's SQL is to be shown; nothing here shows it.</summary>
     public interface ISqlFormatter
     {
-        string FormatSql(SqlTiming timing);
     }
 
-    /// <summary>Writes the parameters as T-SQL declarations ahead of the command.</summary>
     public class SqlServerFormatter : ISqlFormatter
     {
-        public string FormatSql(SqlTiming timing)
-        {
-            return string.Concat(timing.Parameters.Select(p => "DECLARE " + p.Name + " nvarchar(max) = N'" + (p.Value ?? "").Replace("'", "''") + "';\n"))
-                + timing.CommandString;
-        }
     }
 }
 

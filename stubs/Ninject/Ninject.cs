@@ -17,8 +17,6 @@ namespace Ninject
 
         void Load(params NinjectModule[] modules);
 
-        T Get<T>();
-
         /// <summary>The first binding of the type, a self-bound concrete class, or null.</summary>
         object TryGet(Type service);
 
@@ -105,14 +103,6 @@ namespace Ninject
         internal void Register(Type service, Type implementation, string name, ITypeLifetimeManager lifetime)
         {
             _Container.RegisterType(service, implementation, name, lifetime);
-        }
-
-        public T Get<T>()
-        {
-            object instance = TryGet(typeof(T));
-            if (instance == null)
-                throw new InvalidOperationException("No binding of " + typeof(T).FullName);
-            return (T)instance;
         }
 
         public object TryGet(Type service)

@@ -39,12 +39,6 @@ namespace NBlock.Web.Tests
             return request.Response;
         }
 
-        /// <summary>Runs code in the site's application domain, where its configuration and resolver are.</summary>
-        public string Run(Func<string> action)
-        {
-            return action();
-        }
-
         public override object InitializeLifetimeService()
         {
             return null;
