@@ -84,12 +84,13 @@ namespace Enterprise.Framework.DomainModel
         public void Dispose()
         {
             var objectContext = this.ObjectContext;
-            // Also removes the shared key, so the next CurrentSession call builds a new session
-            // instead of returning a disposed one.
+            // Also removes the shared key when it holds this session, so the next CurrentSession
+            // call builds a new session instead of returning a disposed one.
             objectContext.Dispose();
             var key = DomainModelResource.Framework_Context_DomainSessionKey_Prefix + typeof(TObjectContext).FullName;
             var context = FrameContextManager.GetFrameContext();
-            context.Remove(key);
+            if (context.Contains(key) && context.GetItem(key) == this)
+                context.Remove(key);
         }
 
         private ObjectSet<TEntity> GetObjectSetValue<TEntity>() where TEntity : class

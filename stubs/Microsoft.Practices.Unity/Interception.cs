@@ -38,6 +38,11 @@ namespace Microsoft.Practices.Unity.InterceptionExtension
         IMethodReturn Invoke(IMethodInvocation input, GetNextInterceptionBehaviorDelegate getNext);
     }
 
+    /// <summary>The container extension without which no interception member takes effect.</summary>
+    public class Interception : UnityContainerExtension
+    {
+    }
+
     public abstract class InterceptionBehaviorBase : InjectionMember
     {
         internal abstract IInterceptionBehavior GetBehavior(UnityContainer container);

@@ -15,8 +15,24 @@ namespace Microsoft.Practices.Unity
     {
     }
 
+    /// <summary>
+    /// Something added to a container; Interception is the one extension that this stand-in knows.
+    /// </summary>
+    public abstract class UnityContainerExtension
+    {
+    }
+
     public class UnityContainer
     {
+        private readonly List<UnityContainerExtension> _Extensions = new List<UnityContainerExtension>();
+
+        public UnityContainer AddNewExtension<TExtension>() where TExtension : UnityContainerExtension, new()
+        {
+            lock (_Extensions)
+                _Extensions.Add(new TExtension());
+            return this;
+        }
+
         private class Registration
         {
             public Type To;
@@ -79,7 +95,11 @@ namespace Microsoft.Practices.Unity
             var constructor = registration.To.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
             object[] arguments = constructor.GetParameters().Select(p => Resolve(p.ParameterType, null)).ToArray();
 
-            if (!registration.Members.OfType<Interceptor<VirtualMethodInterceptor>>().Any())
+            // The interception members take effect only once the Interception extension is added.
+            bool intercepting;
+            lock (_Extensions)
+                intercepting = _Extensions.OfType<Interception>().Any();
+            if (!intercepting || !registration.Members.OfType<Interceptor<VirtualMethodInterceptor>>().Any())
                 return constructor.Invoke(arguments);
 
             var behaviors = registration.Members.OfType<InterceptionBehaviorBase>().Select(b => b.GetBehavior(this)).ToList();

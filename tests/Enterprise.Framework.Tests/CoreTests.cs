@@ -1,5 +1,6 @@
+using System;
 using System.Collections.Generic;
-using Enterprise.Framework.Core.Config;
+using System.Threading;
 using Enterprise.Framework.Core.Context;
 using Enterprise.Framework.Core.Initialization;
 using Xunit;
@@ -10,6 +11,22 @@ namespace Enterprise.Framework.Tests
     public class FirstInit : IInitialization { public void Init() { InitLog.Calls.Add("First"); } }
     public class SecondInit : IInitialization { public void Init() { InitLog.Calls.Add("Second"); } }
     public class NotAnInit { public NotAnInit() { InitLog.Calls.Add("NotAnInit created"); } }
+
+    /// <summary>
+    /// The application's own frame context, named in App.config: one store per thread.
+    /// </summary>
+    public class ThreadFrameContext : IContext
+    {
+        public static int Created;
+        [ThreadStatic] private static Dictionary<string, object> _Items;
+        private static Dictionary<string, object> Items { get { return _Items ?? (_Items = new Dictionary<string, object>()); } }
+
+        public ThreadFrameContext() { Interlocked.Increment(ref Created); }
+        public bool Contains(string key) { return Items.ContainsKey(key); }
+        public object GetItem(string key) { object value; Items.TryGetValue(key, out value); return value; }
+        public void PutItem(string key, object value) { Items[key] = value; }
+        public void Remove(string key) { Items.Remove(key); }
+    }
 
     public class CoreTests
     {
@@ -22,9 +39,19 @@ namespace Enterprise.Framework.Tests
         }
 
         [Fact]
-        public void FrameContext_stores_replaces_and_removes_items_per_thread()
+        public void Default_frame_context_stores_replaces_and_removes_items_per_thread()
+        {
+            // The default context serves an application whose configuration names no IContext.
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = "none.config" };
+            var domain = AppDomain.CreateDomain("no Enterprise.Implement", null, setup);
+            try { domain.DoCallBack(DefaultContextWorks); }
+            finally { AppDomain.Unload(domain); }
+        }
+
+        static void DefaultContextWorks()
         {
             IContext context = FrameContextManager.GetFrameContext();
+            Assert.Equal("DefaultContext", context.GetType().Name);
             Assert.Same(context, FrameContextManager.GetFrameContext());
             context.PutItem("k", 1);
             context.PutItem("k", 2);
@@ -35,18 +62,23 @@ namespace Enterprise.Framework.Tests
             Assert.Null(context.GetItem("k"));
 
             IContext other = null;
-            var thread = new System.Threading.Thread(() => other = FrameContextManager.GetFrameContext());
+            var thread = new Thread(() => other = FrameContextManager.GetFrameContext());
             thread.Start();
             thread.Join();
             Assert.NotSame(context, other);
         }
 
         [Fact]
-        public void ImplementSection_is_read_from_configuration()
+        public void Frame_context_is_the_IContext_that_the_Implement_section_names_created_once()
         {
-            var info = FrameImplementConfigReader.ImplementClass["IContext"];
-            Assert.Equal("Enterprise.Framework.Core.Context.DefaultContext", info.TypeName);
-            Assert.Equal("Enterprise.Framework.Core", info.AssemblyName);
+            IContext context = FrameContextManager.GetFrameContext();
+            Assert.IsType<ThreadFrameContext>(context);
+            IContext other = null;
+            var thread = new Thread(() => other = FrameContextManager.GetFrameContext());
+            thread.Start();
+            thread.Join();
+            Assert.Same(context, other);
+            Assert.Equal(1, ThreadFrameContext.Created);
         }
     }
 }

@@ -45,6 +45,11 @@ namespace Enterprise.Framework.Tests
             Assert.Equal(new[] { 22, 24 }, Items().Where(big.And(even).GetExpression()).Select(o => o.Id));
             Assert.Equal(new[] { 21, 23, 25 }, Items().Where(big.AndNot(even).GetExpression()).Select(o => o.Id));
             Assert.Equal(15, Items().Count(big.Or(even).GetExpression()));
+            Assert.False(big.And(even).Not().IsSatisfiedBy(new Item { Id = 22 }));
+            var hasOne = Specification<Item>.Create(o => o.Name.Any(c => c == '1'));
+            Assert.Equal(new[] { 25 }, Items().Where(big.And(hasOne).GetExpression()).Select(o => o.Id));
+            var named = Specification<Item>.Create(o => o.Name != null);
+            Assert.False(named.AndNot(Specification<Item>.Create(o => o.Name.StartsWith("0"))).IsSatisfiedBy(new Item()));
             Assert.Same(big, big.And(null));
             var composite = Assert.IsAssignableFrom<ICompositeSpecification<Item>>(big.Or(even));
             Assert.Same(even, composite.Right);

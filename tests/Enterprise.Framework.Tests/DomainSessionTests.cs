@@ -42,7 +42,12 @@ namespace Enterprise.Framework.Tests
         {
             var current = TestSession.CurrentSession;
             Assert.Same(current, TestSession.CurrentSession);
-            Assert.NotSame(current, TestSession.CreateNewSession());
+            current.CreateEntityRepository<Customer>().Add(new Customer { Name = "Erin" });
+            var other = TestSession.CreateNewSession();
+            Assert.NotSame(current, other);
+            other.Dispose();
+            TestSession.CurrentSession.SaveChanges();
+            Assert.Equal(1, TestDatabase.Scalar("SELECT COUNT(*) FROM Customer WHERE Name = 'Erin'"));
 
             IDomainSession onOtherThread = null;
             var thread = new Thread(() => onOtherThread = TestSession.CurrentSession);
@@ -70,8 +75,16 @@ namespace Enterprise.Framework.Tests
                 customers.Update(bob);
                 customers.Delete(customers.Get(Named("Alice")));
                 session.SaveChanges();
+
+                Customer carol;
+                using (var other = TestSession.CreateNewSession())
+                    carol = other.CreateEntityRepository<Customer>().Get(Named("Carol"));
+                carol.Name = "Caroline";
+                customers.Update(carol);
+                session.SaveChanges();
             }
             Assert.Equal(1, TestDatabase.Scalar("SELECT COUNT(*) FROM Customer WHERE Name = 'Robert'"));
+            Assert.Equal(1, TestDatabase.Scalar("SELECT COUNT(*) FROM Customer WHERE Name = 'Caroline'"));
             Assert.Equal(0, TestDatabase.Scalar("SELECT COUNT(*) FROM Customer WHERE Name IN ('Alice', 'Bob')"));
         }
 

@@ -7,6 +7,11 @@ namespace Enterprise.Framework.Core.Container
     {
         private Microsoft.Practices.Unity.UnityContainer _Container = new Microsoft.Practices.Unity.UnityContainer();
 
+        protected UnityContainer()
+        {
+            _Container.AddNewExtension<Microsoft.Practices.Unity.InterceptionExtension.Interception>();
+        }
+
         /// <summary>
         /// 校验注册的类型，不符合时抛出异常
         /// </summary>

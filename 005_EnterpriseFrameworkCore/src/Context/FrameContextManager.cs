@@ -1,3 +1,7 @@
+using Enterprise.Framework.Core.Common;
+using Enterprise.Framework.Core.Config;
+using Enterprise.Framework.Core.Utility;
+
 namespace Enterprise.Framework.Core.Context
 {
     /// <summary>
@@ -5,12 +9,21 @@ namespace Enterprise.Framework.Core.Context
     /// </summary>
     public static class FrameContextManager
     {
+        private static IContext _FrameContext;
+
         /// <summary>
-        /// 取得当前框架上下文
+        /// 取得当前框架上下文：Enterprise.Implement 中 IContext 配置的实现类（只创建一次），否则为默认上下文
         /// </summary>
         public static IContext GetFrameContext()
         {
-            return DefaultContext.Current;
+            if (_FrameContext == null)
+            {
+                TypeInfo typeInfo;
+                if (!FrameImplementConfigReader.ImplementClass.TryGetValue(typeof(IContext).FullName, out typeInfo))
+                    return DefaultContext.Current;
+                _FrameContext = (IContext)InstanceCreator.CreateObjectInstance(typeInfo, null);
+            }
+            return _FrameContext;
         }
     }
 }

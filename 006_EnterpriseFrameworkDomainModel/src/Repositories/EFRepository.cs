@@ -59,6 +59,12 @@ namespace Enterprise.Framework.DomainModel.Repositories
         }
         public virtual void Update(TEntity entity)
         {
+            // An entity the context already tracks is saved by its change tracking.
+            ObjectStateEntry entry;
+            if (Entities.Context.ObjectStateManager.TryGetObjectStateEntry(entity, out entry))
+                return;
+            Entities.Attach(entity);
+            Entities.Context.ObjectStateManager.ChangeObjectState(entity, System.Data.EntityState.Modified);
         }
         public virtual void Delete(TEntity entity)
         {

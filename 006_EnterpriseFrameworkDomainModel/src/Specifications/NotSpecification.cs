@@ -20,9 +20,10 @@ namespace Enterprise.Framework.DomainModel.Specifications
 
         public override Expression<Func<TEntity, bool>> GetExpression()
         {
-            var body = Expression.Not(_Specification.GetExpression().Body);
-            // GetExpression is called twice; the body and parameters must come from the same tree.
-            return Expression.Lambda<Func<TEntity, bool>>(body, _Specification.GetExpression().Parameters);
+            // GetExpression is called once, so the body and parameters come from the same tree.
+            var expression = _Specification.GetExpression();
+            var body = Expression.Not(expression.Body);
+            return Expression.Lambda<Func<TEntity, bool>>(body, expression.Parameters);
         }
     }
 
@@ -44,9 +45,9 @@ namespace Enterprise.Framework.DomainModel.Specifications
             // Both bodies are rebound to one fresh parameter, since the two conditions carry
             // separate parameters.
             Expression rightExpression = visitor.Replace(Expression.Not(Right.GetExpression().Body));
-            // Expression.And is a non-short-circuit And; the right side is evaluated even when the
-            // left is false.
-            var body = Expression.And(leftExpression, rightExpression);
+            // AndAlso short-circuits, as in AndSpecification: the right side is not evaluated when
+            // the left is false.
+            var body = Expression.AndAlso(leftExpression, rightExpression);
 
             return Expression.Lambda<Func<TEntity, bool>>(body, parameter);
         }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 
 namespace Enterprise.Framework.DomainModel.Specifications
@@ -21,12 +23,25 @@ namespace Enterprise.Framework.DomainModel.Specifications
         }
 
         /// <summary>
-        /// Every parameter is replaced, which holds only while each visited body has a single
-        /// lambda parameter.
+        /// The parameters that the enclosing nested lambdas declare, which are left as they are.
+        /// </summary>
+        private readonly HashSet<ParameterExpression> _NestedParameters = new HashSet<ParameterExpression>();
+
+        protected override Expression VisitLambda<T>(Expression<T> node)
+        {
+            var declared = node.Parameters.Where(_NestedParameters.Add).ToList();
+            var result = base.VisitLambda(node);
+            declared.ForEach(p => _NestedParameters.Remove(p));
+            return result;
+        }
+
+        /// <summary>
+        /// Every other parameter is replaced, which holds only while each visited body has a single
+        /// lambda parameter of its own.
         /// </summary>
         protected override Expression VisitParameter(ParameterExpression p)
         {
-            return ParameterExpression;
+            return _NestedParameters.Contains(p) ? p : ParameterExpression;
         }
     }
 }
