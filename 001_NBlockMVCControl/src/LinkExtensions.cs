@@ -134,15 +134,17 @@ namespace NBlock.MVCControl
             return actionUrl;
         }
         /// <summary>
-        /// Only the method name is read from the expression, so the action is resolved against the
-        /// current route's controller, not TController. The body must be a method call or the cast
-        /// throws.
+        /// The action is the called method's name, resolved on TController (its name less
+        /// "Controller"). The body must be a method call or the cast throws.
         /// </summary>
         public static string ActionLink<TController>(this UrlHelper urlHelper,
                 Expression<Action<TController>> operation) where TController : Controller
         {
             string action = ((MethodCallExpression)operation.Body).Method.Name;
-            return urlHelper.Action(action);
+            string controller = typeof(TController).Name;
+            if (controller.EndsWith("Controller"))
+                controller = controller.Substring(0, controller.Length - "Controller".Length);
+            return urlHelper.Action(action, controller);
         }
     }
 }

@@ -211,7 +211,8 @@ namespace NBlock.MVCControl
             MvcHtmlString control = htmlHelper.TextBoxFor(expression, _htmlAttributes);
             //使控件的name为关联组名.控件原name  key=fruitGroup.name
             string controlStr = control.ToHtmlString().Replace("name=\"", string.Format("name=\"dwz.{0}.", groupName));
-            string name = ExpressionHelper.GetExpressionText(expression);
+            //缓存控件时使用控件实际的name
+            string name = string.Format("dwz.{0}.{1}", groupName, htmlHelper.ViewData.TemplateInfo.GetFullHtmlFieldName(ExpressionHelper.GetExpressionText(expression)));
             //产生查找带回开发现隐藏输入框
             MvcHtmlString hidden = htmlHelper.Hidden(string.Format("{0}.{1}", groupName, lookupPk));
             TagBuilder tb = new TagBuilder("a");
@@ -793,9 +794,7 @@ namespace NBlock.MVCControl
         {
             string html = strHtml.ToHtmlString();
             // Only the first name="..." in the fragment is used as the cache key. In a lookup
-            // field that is the visible text box, whose name was already rewritten with the "dwz."
-            // prefix, so it does not match the key nbInputHelper stored and the markers find
-            // nothing to edit.
+            // field that is the visible text box, cached under its "dwz." name.
             Match m = Regex.Match(html, @"name=""(?<name>[^""]+)""");
             if (m.Success)
             {

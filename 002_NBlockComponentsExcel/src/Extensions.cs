@@ -18,8 +18,9 @@ namespace NBlock.Components.Excel
             if (row == null) throw new ArgumentNullException("row", "row不能为Null");
             return CreateEntity<T>(entity, key =>
             {
-                // Matching ignores case. If two cells share a name, the first one wins.
-                var c = row.Cells.FirstOrDefault(cell => cell.FieldName.Equals(key, StringComparison.CurrentCultureIgnoreCase));
+                // Matching ignores case, and a named block's cell ("skills.Skill") matches by the
+                // part after the block's name. If two cells share a name, the first one wins.
+                var c = row.Cells.FirstOrDefault(cell => cell.FieldName.Substring(cell.FieldName.IndexOf('.') + 1).Equals(key, StringComparison.CurrentCultureIgnoreCase));
                 return (c == null ? null : c.FieldValue);
             });
         }

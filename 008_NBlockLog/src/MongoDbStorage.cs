@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
 using System.Linq.Expressions;
 using MongoDB.Bson;
 using MongoDB.Driver;
@@ -194,9 +195,9 @@ namespace NBlock.Log
             {
                 string v = "", v1 = "";
 
-                // Plain text replacement in parameter order, so a name that is a prefix of a later
-                // one, "@p1" inside "@p10", is replaced first.
-                foreach (var p in s.Parameters)
+                // Plain text replacement, longer names first, so "@p1" is not replaced inside
+                // "@p10".
+                foreach (var p in s.Parameters.OrderByDescending(t => t.Name.Length))
                 {
                     v = Truncate(p.Name, 150);
                     v1 = p.Value;

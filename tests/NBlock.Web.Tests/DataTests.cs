@@ -25,6 +25,7 @@ namespace NBlock.Web.Tests
                 + "showcheck: true,\ntheme:'Line',\nurl:'/Home/Nodes'\n}).height(getTotalHeight() - 111);\n});\n</script>", InputTests.Part(body, "t1"));
             string withGrid = InputTests.Part(body, "t2");
             Assert.Contains("onnodeclick: TreeNode_Click,\nurl:'/Dept/Nodes'", withGrid);
+            Assert.Contains("var treeData = $(\"#dept\").getTreeData();", withGrid);
             Assert.Contains("$(\"#dept\").clickTreeNode($(\"#dept\").getTreeData()[0].id);", withGrid);
             Assert.Contains("var url = '/Dept/List?all=1' + '&ParentId=' + item.id;\n$('#staff').flexOptions({ url: url }).flexReload();", withGrid);
         }
@@ -39,7 +40,7 @@ namespace NBlock.Web.Tests
             Assert.Equal("<a href=\"javascript:DeleteRecord('/Home/Delete?id=${Id}','${Name}')\" class=\"imgbtn2\"><span class=\"Delete\">删除</span></a>&nbsp;", InputTests.Part(body, "k4"));
             Assert.Equal("<a href=\"javascript:DeleteClientItem('${Id}','people')\" class=\"imgbtn2\"><span class=\"Delete\">删除</span></a>&nbsp;", InputTests.Part(body, "k5"));
             Assert.Equal("javascript:ajaxTodo('/Home/Approve',{},ajaxCallBack,'确定?')", InputTests.Part(body, "k6"));
-            Assert.Equal("/Other/Page|/Home/Edit|/", InputTests.Part(body, "k7"));
+            Assert.Equal("/Other/Page|/Home/Edit|/Shop/Count", InputTests.Part(body, "k7"));
             Assert.Equal("女|Sports", InputTests.Part(body, "d1"));
         }
 

@@ -95,6 +95,7 @@ namespace NBlock.Web.Tests
         {
             string json = _Site.PostFile(Template(), "file", "order.xls", Upload()).Body;
             Assert.Contains("\"Default\":[{\"Name\":\"苹果\",\"Qty\":3,\"Day\":\"2024-01-02\",\"Price\":null},{\"Name\":\"梨\",\"Qty\":4,\"Day\":\"2024-02-03\",\"Price\":null}]", json);
+            Assert.Contains("\"Items\":[2.5,3,4]", json);
         }
 
         [Fact]

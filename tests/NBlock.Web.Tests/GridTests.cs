@@ -35,7 +35,7 @@ namespace NBlock.Web.Tests
             Assert.StartsWith("<div id=\"advQueryPanel\" class=\"advQuery\">", grid);
             Assert.Contains("{ display: '姓名', name: 'Name' },\n{ display: '薪水', name: 'Salary' },\n{ display: 'Gender', name: 'Gender' },\n{ display: 'Birthday', name: 'Birthday' }", grid);
             Assert.Contains("<input class=\"textInput\" id=\"Name\" name=\"[Like]Name\" type=\"text\" value=\"\" />", grid);
-            Assert.Contains("<label for=\"SalaryEnd\">薪水大于</label>\n                    <input class=\"textInput textNumber\" id=\"SalaryEnd\" name=\"[LessThanOrEqual]Salary\"", grid);
+            Assert.Contains("<label for=\"SalaryEnd\">薪水小于</label>\n                    <input class=\"textInput textNumber\" id=\"SalaryEnd\" name=\"[LessThanOrEqual]Salary\"", grid);
             Assert.Contains("<select id=\"Gender\" name=\"[Equal]Gender\"><option value=\"\">&lt;请选择&gt;</option>\n<option value=\"Male\">男</option>", grid);
             Assert.Contains("<input class=\"textInput formatdate\" id=\"Birthday\" name=\"[GreaterThanOrEqual]Birthday\"", grid);
             Assert.Contains("<input class=\"textInput formatdate\" id=\"BirthdayEnd\" name=\"[LessThanOrEqual]Birthday\"", grid);

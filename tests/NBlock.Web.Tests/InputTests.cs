@@ -26,7 +26,7 @@ namespace NBlock.Web.Tests
             Assert.Contains("<input class=\"textInput\" id=\"Password\" name=\"Password\" type=\"password\" />", Part(body, "i4"));
             Assert.Contains("<label for=\"Pin\">密码</label><input class=\"textInput\" id=\"Pin\" name=\"Pin\" type=\"password\" />", Part(body, "i5"));
             Assert.StartsWith("<p class=\"nowrap\"><label for=\"Hobbies\">Hobbies</label><textarea class=\"longtextInput\" cols=\"20\" id=\"Hobbies\" name=\"Hobbies\" rows=\"4\">", Part(body, "i6"));
-            Assert.Contains("lookupgroup=\"org\" name=\"dwz.org.Name\" style=\"width:200px\"", Part(body, "i7"));
+            Assert.Contains("id=\"Name\" lookupgroup=\"org\" class=\"required\" name=\"dwz.org.Name\" style=\"width:200px\"", Part(body, "i7"));
             Assert.Contains("<input id=\"org_id\" name=\"org.id\" type=\"hidden\" value=\"\" /><a class=\"btnLook\" href=\"/Org/Lookup\" lookupgroup=\"org\">查找带回</a>", Part(body, "i7"));
             Assert.Contains("class=\"textInput formatdate\" id=\"Birthday\" name=\"Birthday\" type=\"text\" value=\"1990-05-17\"", Part(body, "i8"));
             Assert.Equal("<p></p>", Part(body, "i9"));

@@ -37,6 +37,14 @@ namespace NBlock.Web.Tests
             return Content(MiniProfiler.Current.Id.ToString());
         }
 
+        public ActionResult Rename(string name)
+        {
+            using (var shop = new ShopContext())
+                shop.Database.ExecuteSqlCommand("UPDATE Product SET Name = {10} WHERE Id IN ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9})",
+                    100, 101, 102, 103, 104, 105, 106, 107, 108, 109, name);
+            return Content(MiniProfiler.Current.Id.ToString());
+        }
+
         public ActionResult Step()
         {
             return View("Step");

@@ -59,6 +59,8 @@ namespace NBlock.Web.Tests
             string profilerId = _Site.Get("/Log/Reprice", "name=pear&price=7.5").Body;
             var log = Assert.Single(Find("SqlLog", "ProfilerId", profilerId));
             Assert.Equal("UPDATE [Product]\nSET [Price] = '7.5'\nWHERE ([Id] = '2');\n", ((string)log["Sql"]).Replace("\r", ""));
+            log = Assert.Single(Find("SqlLog", "ProfilerId", _Site.Get("/Log/Rename", "name=fig").Body));
+            Assert.Equal("UPDATE Product SET Name = 'fig' WHERE Id IN ('100', '101', '102', '103', '104', '105', '106', '107', '108', '109')", log["Sql"]);
         }
 
         [Fact]

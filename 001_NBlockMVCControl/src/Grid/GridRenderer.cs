@@ -525,11 +525,11 @@ namespace NBlock.MVCControl.Grid
                     string numStart = string.Empty;
                     numStart = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput textNumber" }).ForSearch(QueryMethod.GreaterThanOrEqual).ToHtmlString();
 
-                    numStart = string.Format(defating1, column.FieldName, column.ColumnSettings.ColumnTitle + "小于", numStart);
+                    numStart = string.Format(defating1, column.FieldName, column.ColumnSettings.ColumnTitle + "大于", numStart);
 
                     string numEnd = string.Empty;
                     numEnd = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput textNumber" }).ForSearch(QueryMethod.LessThanOrEqual).ToHtmlString();
-                    numEnd = string.Format(defating1, column.FieldName + "End", column.ColumnSettings.ColumnTitle + "大于", numEnd.Replace(@"id=""" + column.FieldName, @"id=""" + column.FieldName + "End"));
+                    numEnd = string.Format(defating1, column.FieldName + "End", column.ColumnSettings.ColumnTitle + "小于", numEnd.Replace(@"id=""" + column.FieldName, @"id=""" + column.FieldName + "End"));
 
                     result = numStart + Environment.NewLine + numEnd;
                 }

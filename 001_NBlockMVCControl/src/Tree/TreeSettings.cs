@@ -215,7 +215,7 @@ namespace NBlock.MVCControl.Tree {
             // clicks that node. The 10 ms delay lets the treeview build first.
             if (this.TreeDefaultNodeId == "FirstNode") {
                 strJs.AppendLine("setTimeout(function () { ");
-                strJs.AppendLine("var treeData = $(" + data.TreeId + ").getTreeData();");
+                strJs.AppendLine(@"var treeData = $(""#" + data.TreeId + @""").getTreeData();");
                 strJs.AppendLine("if(treeData && treeData[0]){ ");
                 strJs.AppendLine(@"     $(""#" + data.TreeId + @""").clickTreeNode($(""#" + data.TreeId + @""").getTreeData()[0].id); ");
                 strJs.AppendLine("} ");
