@@ -16,12 +16,13 @@ namespace Enterprise.Framework.Core.Context
         /// </summary>
         public static IContext GetFrameContext()
         {
-            if (_FrameContext == null)
+            TypeInfo typeInfo;
+            if (!FrameImplementConfigReader.ImplementClass.TryGetValue(typeof(IContext).FullName, out typeInfo))
+                return DefaultContext.Current;
+            lock (typeof(FrameContextManager))
             {
-                TypeInfo typeInfo;
-                if (!FrameImplementConfigReader.ImplementClass.TryGetValue(typeof(IContext).FullName, out typeInfo))
-                    return DefaultContext.Current;
-                _FrameContext = (IContext)InstanceCreator.CreateObjectInstance(typeInfo, null);
+                if (_FrameContext == null)
+                    _FrameContext = (IContext)InstanceCreator.CreateObjectInstance(typeInfo, null);
             }
             return _FrameContext;
         }
