@@ -89,7 +89,7 @@ namespace Enterprise.Framework.DomainModel
             objectContext.Dispose();
             var key = DomainModelResource.Framework_Context_DomainSessionKey_Prefix + typeof(TObjectContext).FullName;
             var context = FrameContextManager.GetFrameContext();
-            if (context.Contains(key) && context.GetItem(key) == this)
+            if (context.GetItem(key) == this)
                 context.Remove(key);
         }
 
