@@ -23,9 +23,9 @@ namespace NBlock.MVCControl
             string OrGroupType = "";
             string DataType = "";
 
-            // An empty segment, such as the one after a trailing delimiter, would make item[0]
-            // throw.
-            string[] controlType = controlName.Split(']', ')', '}');
+            // "(" starts a segment of its own, and empty segments, such as the one after a
+            // trailing delimiter, are dropped.
+            string[] controlType = controlName.Replace("(", ")(").Split(new[] { ']', ')', '}' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var item in controlType)
             {
                 if (char.IsLetterOrDigit(item[0]))
@@ -67,8 +67,8 @@ namespace NBlock.MVCControl
             NameValueCollection formPost = controllerContext.HttpContext.Request.Params;
 
             // Structured fields are keys beginning with "[". A null key, such as a value posted
-            // without a name, throws here.
-            var allFormKeyName = formPost.AllKeys.Where(c => c.StartsWith("["));
+            // without a name, is skipped.
+            var allFormKeyName = formPost.AllKeys.Where(c => c != null && c.StartsWith("["));
 
             // Quick-search mode is used only when no structured fields were posted. Each listed
             // field gets a Like on the same keywords, and they share one OR group.

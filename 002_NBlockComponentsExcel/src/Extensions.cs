@@ -54,11 +54,14 @@ namespace NBlock.Components.Excel
                     {
                         if (excelValue.Trim() != "")
                         {
-                            // Nullable types are detected from the type name. Other generic types
-                            // end up being set to null.
+                            // Nullable types are detected from the type name, and those not listed
+                            // are parsed by their underlying type's Parse(string). Other generic
+                            // types end up being set to null.
                             if (po.PropertyType.IsGenericType)
                             {
                                 object vChange = null;
+                                Type valueType = Nullable.GetUnderlyingType(po.PropertyType);
+                                MethodInfo parse = valueType == null ? null : valueType.GetMethod("Parse", new[] { typeof(string) });
                                 // IndexOf > 0 also matches, for example, Int32 inside a longer
                                 // type name. Conversions use the current culture and throw on bad
                                 // text.
@@ -70,6 +73,8 @@ namespace NBlock.Components.Excel
                                     vChange = Convert.ToDouble(excelValue);
                                 else if (po.PropertyType.FullName.IndexOf("DateTime") > 0)
                                     vChange = Convert.ToDateTime(excelValue);
+                                else if (parse != null)
+                                    vChange = parse.Invoke(null, new object[] { excelValue });
                                 po.SetValue(entityT, vChange, null);
                             }
                             else

@@ -235,7 +235,7 @@ namespace NBlock.Components.Excel
         }
         /// <summary>
         /// Converts booleans, numbers and dates to text with the current culture. For example, 12.5
-        /// may become "12,5" under some cultures.
+        /// may become "12,5" under some cultures. An error value gives its text, such as "#DIV/0!".
         /// </summary>
         public string GetCellValue(IRow row, int colIndex)
         {
@@ -244,7 +244,8 @@ namespace NBlock.Components.Excel
                 ICell cell = row.GetCell(colIndex);
                 if (cell != null)
                 {
-                    switch (cell.CellType)
+                    // A formula cell is read by the type of its cached result.
+                    switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
                     {
                         case CellType.Boolean://如果是boolean类型
                             return cell.BooleanCellValue.ToString();
@@ -254,9 +255,9 @@ namespace NBlock.Components.Excel
                                 return cell.DateCellValue.ToString();
                             }
                             return cell.NumericCellValue.ToString();
+                        case CellType.Error://错误值，如#DIV/0!
+                            return FormulaError.ForInt(cell.ErrorCellValue).String;
                         default:
-                            // Formula and error cells fall through to StringCellValue, which may
-                            // throw for those types.
                             return cell.StringCellValue.ToString();
                     }
                 }

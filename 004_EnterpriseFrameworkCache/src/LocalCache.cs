@@ -24,15 +24,17 @@ namespace Enterprise.Framework.Cache
         }
 
         /// <summary>
-        /// Reads without the lock, so a read racing an Insert or Remove may see the dictionary
-        /// mid-change; a missing key returns null.
+        /// Reads under the same lock as Insert and Remove; a missing key returns null.
         /// </summary>
         public TCacheObject Get(string key)
         {
-            if (Dictionary.ContainsKey(key))
-                return Dictionary[key];
-            else
-                return default(TCacheObject);
+            lock (Dictionary)
+            {
+                if (Dictionary.ContainsKey(key))
+                    return Dictionary[key];
+                else
+                    return default(TCacheObject);
+            }
         }
 
         public void Remove(string key)
@@ -46,7 +48,10 @@ namespace Enterprise.Framework.Cache
 
         public Boolean KeyExists(string key)
         {
-            return Dictionary.ContainsKey(key);
+            lock (Dictionary)
+            {
+                return Dictionary.ContainsKey(key);
+            }
         }
 
         #endregion

@@ -18,16 +18,19 @@ namespace Enterprise.Framework.Frame.Container
         /// instance.
         /// </summary>
         private static IObjectContainer Container = null;
+        private static readonly object ContainerLock = new object();
 
         public static IObjectContainer CurrentContainer
         {
             get
             {
-                // Lazy creation without a lock; concurrent first access may build more than one
-                // instance.
-                if (Container == null)
+                // Lazy creation under a lock, so concurrent first access builds one instance.
+                lock (ContainerLock)
                 {
-                    Container = new TChildContainer();
+                    if (Container == null)
+                    {
+                        Container = new TChildContainer();
+                    }
                 }
                 return Container;
             }

@@ -58,10 +58,11 @@ namespace NBlock.Web.Tests
         {
             Assert.Equal("{\"PageIndex\":2,\"PageSize\":15,\"SortName\":\"Name\",\"SortOrder\":\"desc\",\"Keywords\":\"k\",\"SearchData\":\"s\",\"ColKey\":\"Id\",\"ColsInfo\":[\"A\",\"B\"],"
                 + "\"SummaryItems\":[{\"Member\":\"Salary\",\"Method\":\"Sum\"},{\"Member\":\"Id\",\"Method\":\"Max\"}],"
-                + "\"Items\":[{\"Field\":\"Name\",\"OP\":\"Like\",\"Value\":\"To\",\"OrGroup\":\"\"},{\"Field\":\"Id\",\"OP\":\"Equal\",\"Value\":\"1\",\"OrGroup\":\"g\"}]}",
+                + "\"Items\":[{\"Field\":\"Name\",\"OP\":\"Like\",\"Value\":\"To\",\"OrGroup\":\"\"},{\"Field\":\"Id\",\"OP\":\"Equal\",\"Value\":\"1\",\"OrGroup\":\"g\"},"
+                + "{\"Field\":\"Salary\",\"OP\":\"Equal\",\"Value\":\"5\",\"OrGroup\":\"h\"}]}",
                 _Site.Post("/Home/Bind", new Dictionary<string, string> { { "pagepageNum", "3" }, { "numPerPage", "15" }, { "orderField", "Name$x" }, { "orderDirection", "desc" },
                     { "keywords", "k" }, { "searchData", "s" }, { "colkey", "Id" }, { "colsinfo", "A,B" }, { "summary", "Salary$Sum,Id$Max" },
-                    { "[Like]Name", " To " }, { "[Equal]{g}(int)Id", "1" }, { "[Equal]Gender", "" } }).Body);
+                    { "[Like]Name", " To " }, { "[Equal]{g}(int)Id", "1" }, { "[Equal]Salary(decimal){h}", "5" }, { "[Equal]Gender", "" } }).Body);
             Assert.Equal("{\"PageIndex\":1,\"PageSize\":5,\"SortName\":\"Id\",\"SortOrder\":\"asc\",\"Keywords\":\"ab\",\"SearchData\":null,\"ColKey\":null,\"ColsInfo\":[],\"SummaryItems\":[],"
                 + "\"Items\":[{\"Field\":\"Name\",\"OP\":\"Like\",\"Value\":\"ab\",\"OrGroup\":\"QuickQuery\"},{\"Field\":\"Hobbies\",\"OP\":\"Like\",\"Value\":\"ab\",\"OrGroup\":\"QuickQuery\"}]}",
                 _Site.Get("/Home/Bind", "page=2&rp=5&sortname=Id&sortorder=asc&qtype=Name,Hobbies&keywords=ab").Body);

@@ -15,6 +15,7 @@ namespace NBlock.Web.Tests
         public int Qty { get; set; }
         public DateTime? Day { get; set; }
         public decimal? Price { get; set; }
+        public long? Code { get; set; }
     }
 
     public class ExcelController : Controller
@@ -31,7 +32,7 @@ namespace NBlock.Web.Tests
                     Once = data.OnceData.Values.Select(c => c.FieldName + "=" + c.FieldValue),
                     Default = data.RepeatData.Rows.Select(r => r.ToEntity<Fruit>()).Select(f => new { f.Name, f.Qty, Day = f.Day.Value.ToString("yyyy-MM-dd"), f.Price }),
                     Genders = data.RepeatData.Rows.Select(r => r.GetValue("Gender")),
-                    Items = data.RepeatDatas["items"].Rows.Select(r => r.ToEntity<Fruit>().Price),
+                    Items = data.RepeatDatas["items"].Rows.Select(r => r.ToEntity<Fruit>()).Select(f => new { f.Code, f.Price }),
                     Tables = data.RepeatDatas.ToDictionary(t => t.Key, t => t.Value.Rows.Select(r => string.Join(";", r.Cells.Select(c => c.FieldName + "=" + c.FieldValue))))
                 });
             }

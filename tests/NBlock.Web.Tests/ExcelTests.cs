@@ -41,6 +41,7 @@ namespace NBlock.Web.Tests
             field(2, 3, "性别", "字段：Gender\n枚举：NBlock.Web.Tests.Gender");
             field(2, 5, "编号", "字段：items.Code");
             field(2, 6, "单价", "字段：items.Price");
+            field(2, 7, "备注", "字段：items.Note");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (var file = File.Create(path))
                 book.Write(file);
@@ -68,6 +69,10 @@ namespace NBlock.Web.Tests
                     else if (value is DateTime) { Cell(sheet, 3 + i, col).SetCellValue((DateTime)value); Cell(sheet, 3 + i, col).CellStyle = date; }
                     else if (value != null) Cell(sheet, 3 + i, col).SetCellValue(Convert.ToDouble(value));
                 }
+            // a numeric formula and an error value in the "items" block
+            Cell(sheet, 5, 6).SetCellFormula("2*2");
+            HSSFFormulaEvaluator.EvaluateAllFormulaCells(book);
+            Cell(sheet, 3, 7).SetCellErrorValue(FormulaError.DIV0.Code);
             var stream = new MemoryStream();
             book.Write(stream);
             return stream.ToArray();
@@ -85,7 +90,7 @@ namespace NBlock.Web.Tests
             string json = _Site.PostFile(Template(), "file", "order.xls", Upload()).Body;
             Assert.Contains("\"Once\":[\"Title=订单一\",\"Price=12.5\"]", json);
             Assert.Contains("\"Genders\":[\"Female\",\"Male\"]", json);
-            Assert.Contains("\"items\":[\"items.Code=101;items.Price=2.5\",\"items.Code=102;items.Price=3\",\"items.Code=103;items.Price=4\"]", json);
+            Assert.Contains("\"items\":[\"items.Code=101;items.Price=2.5;items.Note=#DIV/0!\",\"items.Code=102;items.Price=3\",\"items.Code=103;items.Price=4\"]", json);
             Assert.Contains("\"default\":[\"Name=苹果;Qty=3;", json);
             Assert.Equal(2, json.Split(new[] { "Gender=" }, StringSplitOptions.None).Length - 1);
         }
@@ -95,7 +100,7 @@ namespace NBlock.Web.Tests
         {
             string json = _Site.PostFile(Template(), "file", "order.xls", Upload()).Body;
             Assert.Contains("\"Default\":[{\"Name\":\"苹果\",\"Qty\":3,\"Day\":\"2024-01-02\",\"Price\":null},{\"Name\":\"梨\",\"Qty\":4,\"Day\":\"2024-02-03\",\"Price\":null}]", json);
-            Assert.Contains("\"Items\":[2.5,3,4]", json);
+            Assert.Contains("\"Items\":[{\"Code\":101,\"Price\":2.5},{\"Code\":102,\"Price\":3},{\"Code\":103,\"Price\":4}]", json);
         }
 
         [Fact]

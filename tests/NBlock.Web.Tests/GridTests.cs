@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace NBlock.Web.Tests
@@ -55,6 +56,13 @@ namespace NBlock.Web.Tests
             Assert.Contains("autoload: false,", detail);
             Assert.Contains("onInit: function () { var data = {\"page\":1,\"total\":2,\"summary\":{},\"rows\":[{\"id\":\"1\",\"cell\":[\"1\",\"Tom1\",\"女\",\"Female\"]},"
                 + "{\"id\":\"2\",\"cell\":[\"2\",\"Tom2\",\"女\",\"Female\"]}],\"keys\":[\"Id\",\"Name\",\"Gender$NBlock.Web.Tests.Gender\",\"Gender\"],\"error\":null}; grid.flexAddData(data); },", detail);
+
+            // a grid without an id is set up on the id generated for its own table, and its local
+            // data without a key column gives rows without an id
+            string local = InputTests.Part(body, "g4");
+            string id = Regex.Match(local, "<table id=\"(FlexiGrid_\\w+)\"").Groups[1].Value;
+            Assert.Contains("var grid = $(\"#" + id + "\").flexigrid({", local);
+            Assert.Contains("var data = {\"page\":1,\"total\":1,\"summary\":{},\"rows\":[{\"id\":\"\",\"cell\":[\"Tom3\"]}]", local);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace NBlock.MVCControl.Grid
                 // now render the grid intialization code
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "text/javascript");
                 writer.RenderBeginTag(HtmlTextWriterTag.Script);
-                writer.Write(GenerateGridOptions(data));
+                writer.Write(GenerateGridOptions(data, gridId));
                 writer.RenderEndTag();
                 writer.WriteLine();
                 
@@ -68,7 +68,7 @@ namespace NBlock.MVCControl.Grid
             }
         }
 
-        private string GenerateGridOptions(GridSettings<T> data)
+        private string GenerateGridOptions(GridSettings<T> data, string gridId)
         {
             var gridOptions = new StringBuilder();
             gridOptions.AppendLine("$(document).ready(function () { ");
@@ -78,7 +78,8 @@ namespace NBlock.MVCControl.Grid
             }
             else
             {
-                gridOptions.AppendLine("var grid = $(\"table.flexigrid\").flexigrid({");
+                // The id generated for this grid's table, so other grids on the page are left alone.
+                gridOptions.AppendLine("var grid = $(\"#" + gridId + "\").flexigrid({");
             }
             if (!string.IsNullOrEmpty(data.GridId))
                 gridOptions.AppendFormat("id: '{0}',", data.GridId).AppendLine();
@@ -579,7 +580,7 @@ namespace NBlock.MVCControl.Grid
 
         private string GetDataSourceJson(GridSettings<T> s)
         {
-            nbPageInfo pageInfo = new nbPageInfo() { PageIndex = 0, PageSize = 10000, ColKey = s.GridColumns.FirstOrDefault(c => c.ColumnSettings.ColumnIsKey).FieldName, ColsInfo = s.GridColumns.Select(c => c.FieldName).ToArray() };
+            nbPageInfo pageInfo = new nbPageInfo() { PageIndex = 0, PageSize = 10000, ColKey = s.GridColumns.FirstOrDefault(c => c.ColumnSettings.ColumnIsKey)?.FieldName ?? string.Empty, ColsInfo = s.GridColumns.Select(c => c.FieldName).ToArray() };
             JsonGridData jsonData = pageInfo.ToGridData<T>(s.GridDataSource, s.GridDataSource.Count(), null);
             JavaScriptSerializer jsonSz = new JavaScriptSerializer();
             return jsonSz.Serialize(jsonData);

@@ -334,7 +334,7 @@ namespace NBlock.MVCControl.Grid
         }
         public GridSettings<T> ExtParam(object param)
         {
-            this.GridExtParam = HtmlHelper.AnonymousObjectToHtmlAttributes(param);
+            this.GridExtParam = new System.Web.Routing.RouteValueDictionary(param);
             return this;
         }
 

@@ -22,19 +22,18 @@ namespace Enterprise.Framework.Core.Context
             {
                 string key = System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
 
-                // The lookup runs outside the lock, so two threads can race here; the Add below
-                // throws if the same key was added first.
-                if (_ContextObjects.ContainsKey(key))
-                    return _ContextObjects[key];
-                else
-                    lock (_ContextObjects)
-                    {
-                        DefaultContext _DefaultContext = new DefaultContext();
-                        // 将实例存入缓存
-                        _ContextObjects.Add(key, _DefaultContext);
+                // The lookup runs inside the lock, so it never reads while another thread adds.
+                lock (_ContextObjects)
+                {
+                    if (_ContextObjects.ContainsKey(key))
+                        return _ContextObjects[key];
 
-                        return _DefaultContext;
-                    }
+                    DefaultContext _DefaultContext = new DefaultContext();
+                    // 将实例存入缓存
+                    _ContextObjects.Add(key, _DefaultContext);
+
+                    return _DefaultContext;
+                }
             }
         }
 
