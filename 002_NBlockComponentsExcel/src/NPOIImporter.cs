@@ -227,7 +227,8 @@ namespace NBlock.Components.Excel
                     ICell cell = row.GetCell(colIndex);
                     if (cell != null)
                     {
-                        return cell.StringCellValue;
+                        // Numeric, date, boolean and formula cells are converted to text.
+                        return GetCellValue(row, colIndex);
                     }
                 }
             }
