@@ -72,15 +72,9 @@ namespace NBlock.MVCControl.Grid
         {
             var gridOptions = new StringBuilder();
             gridOptions.AppendLine("$(document).ready(function () { ");
-            if (!string.IsNullOrEmpty(data.GridId))
-            {
-                gridOptions.AppendLine("var grid = $(\"#" + data.GridId + "\").flexigrid({");
-            }
-            else
-            {
-                // The id generated for this grid's table, so other grids on the page are left alone.
-                gridOptions.AppendLine("var grid = $(\"#" + gridId + "\").flexigrid({");
-            }
+            // The id of this grid's table, given or generated, so other grids on the page are left
+            // alone.
+            gridOptions.AppendLine("var grid = $(\"#" + gridId + "\").flexigrid({");
             if (!string.IsNullOrEmpty(data.GridId))
                 gridOptions.AppendFormat("id: '{0}',", data.GridId).AppendLine();
             if (!string.IsNullOrEmpty(data.ActionUrl))
