@@ -23,8 +23,7 @@ namespace NBlock.MVCControl
             if (string.IsNullOrEmpty(controllerName))
                 controllerName = htmlHelper.ViewContext.RouteData.Values["controller"].ToString();
 
-            MvcForm form = htmlHelper.BeginForm(actionName ?? "Save", controllerName, FormMethod.Post, htmlAttributes);
-            return form;
+            return htmlHelper.BeginForm(actionName ?? "Save", controllerName, FormMethod.Post, htmlAttributes);
         }
 
         public static MvcForm nbAjaxImportBeginForm(this HtmlHelper htmlHelper, string actionName = "Import",
@@ -41,9 +40,8 @@ namespace NBlock.MVCControl
             if (string.IsNullOrEmpty(controllerName))
                 controllerName = htmlHelper.ViewContext.RouteData.Values["controller"].ToString();
 
-            MvcForm form = htmlHelper.BeginForm(actionName ?? "Import", controllerName, FormMethod.Post,
+            return htmlHelper.BeginForm(actionName ?? "Import", controllerName, FormMethod.Post,
                 htmlAttributes);
-            return form;
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace NBlock.MVCControl
         /// <returns></returns>
         public static MvcHtmlString SCheckBoxListFor<TModel, TProperty>(this HtmlHelper<TModel> html, Expression<Func<TModel, TProperty>> expression, string enumType, Func<object, object> format = null, object htmlAttributes = null) {
             //按数据类型进行绑定
-            return SCheckBoxListFor<TModel, TProperty>(html, expression, enumType, format, (IDictionary<string, object>)HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
+            return SCheckBoxListFor<TModel, TProperty>(html, expression, enumType, format, HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace NBlock.MVCControl
         /// underscores in property names becoming hyphens.
         /// </summary>
         public static MvcHtmlString CheckBoxListFor<TModel, TProperty>(this HtmlHelper<TModel> html, Expression<Func<TModel, TProperty>> expression, IEnumerable<SelectListItem> selectList, Func<object, object> format, object htmlAttributes) {
-            return CheckBoxListFor<TModel, TProperty>(html, expression, selectList, format, (IDictionary<string, object>)HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
+            return CheckBoxListFor<TModel, TProperty>(html, expression, selectList, format, HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
         }
 
         public static MvcHtmlString CheckBoxListFor<TModel, TProperty>(this HtmlHelper<TModel> html, Expression<Func<TModel, TProperty>> expression, IEnumerable<SelectListItem> selectList, Func<object, object> format = null, IDictionary<string, object> htmlAttributes = null) {
@@ -91,7 +91,7 @@ namespace NBlock.MVCControl
         }
 
         public static MvcHtmlString CheckBoxList(this HtmlHelper html, string name, IEnumerable<SelectListItem> selectList, Func<object, object> format, object htmlAttributes) {
-            return CheckBoxList(html, name, selectList, format, (IDictionary<string, object>)HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
+            return CheckBoxList(html, name, selectList, format, HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
         }
 
         public static MvcHtmlString CheckBoxList(this HtmlHelper html, string name, IEnumerable<SelectListItem> selectList, Func<object, object> format = null, IDictionary<string, object> htmlAttributes = null) {
@@ -111,7 +111,7 @@ namespace NBlock.MVCControl
         /// <returns></returns>
         public static MvcHtmlString SRadioListFor<TModel, TProperty>(this HtmlHelper<TModel> html, Expression<Func<TModel, TProperty>> expression, IList<SelectListItem> items, Func<object, object> format = null, object htmlAttributes = null)
         {
-            return SRadioListFor(html, expression, items, format, (IDictionary<string, object>)HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
+            return SRadioListFor(html, expression, items, format, HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace NBlock.MVCControl
             return RadioButtonListFor(html, expression, selectedItemsCollection, format,htmlAttributes);
         }
         public static MvcHtmlString RadioButtonList(this HtmlHelper html, string name, IEnumerable<SelectListItem> selectList, Func<object, object> format, object htmlAttributes) {
-            return RadioButtonList(html, name, selectList, format, (IDictionary<string, object>)HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
+            return RadioButtonList(html, name, selectList, format, HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
         }
 
         public static MvcHtmlString RadioButtonList(this HtmlHelper html, string name, IEnumerable<SelectListItem> selectList, Func<object, object> format = null, IDictionary<string, object> htmlAttributes = null) {

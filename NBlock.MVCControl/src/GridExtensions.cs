@@ -39,8 +39,7 @@ namespace NBlock.MVCControl
             }
 
             //输出表格HTML
-            var mvcHtmlString = MvcHtmlString.Create(gridSettings.ToString());
-            return mvcHtmlString;
+            return MvcHtmlString.Create(gridSettings.ToString());
         }
 
 
@@ -81,8 +80,7 @@ namespace NBlock.MVCControl
             gridSettings.UsePager(false);
 
             //输出表格HTML
-            var mvcHtmlString = MvcHtmlString.Create(gridSettings.ToString());
-            return mvcHtmlString;
+            return MvcHtmlString.Create(gridSettings.ToString());
         }
 
 
@@ -130,8 +128,7 @@ namespace NBlock.MVCControl
             }
 
             //输出表格HTML
-            var mvcHtmlString = MvcHtmlString.Create(gridSettings.ToString());
-            return mvcHtmlString;
+            return MvcHtmlString.Create(gridSettings.ToString());
         }
 
 
@@ -141,7 +138,7 @@ namespace NBlock.MVCControl
         public static JsonGridData ToGridData<T>(this nbPageInfo pageInfo, Pageable<T> data)
             where T : class
         {
-            return ToGridData<T>(pageInfo, data.Page.ToList(), data.Total, (Dictionary<string, object>)data.Summary);
+            return ToGridData<T>(pageInfo, data.Page.ToList(), data.Total, data.Summary);
         }
 
 

@@ -798,19 +798,19 @@ namespace NBlock.MVCControl
             Match m = Regex.Match(html, @"name=""(?<name>[^""]+)""");
             if (m.Success)
             {
-                string control = m.Groups[1].Value;
+                string controlName = m.Groups[1].Value;
                 // The cached control HTML is the exact substring to be replaced. If the field was
                 // not built by nbInputHelper in this request, the lookup returns empty and the
                 // fragment is returned unchanged.
-                string cExp = GetCacheControl(control);
-                if (!string.IsNullOrEmpty(cExp))
+                string cachedControl = GetCacheControl(controlName);
+                if (!string.IsNullOrEmpty(cachedControl))
                 {
-                    string rExp = replaceExpression.Invoke(cExp);
-                    html = html.Replace(cExp, rExp);
+                    string replacedControl = replaceExpression.Invoke(cachedControl);
+                    html = html.Replace(cachedControl, replacedControl);
                     // The edited control is written back under the same key, so the next marker in
                     // the chain searches for the already-modified text. Without this step, a
                     // second marker would look for the original text and miss it.
-                    AddCacheControl(control, rExp);
+                    AddCacheControl(controlName, replacedControl);
                 }
             }
             return new MvcHtmlString(html);

@@ -43,7 +43,7 @@ namespace NBlock.MVCControl
     {
         public object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext)
         {
-            nbPageInfo pageInfo = ((nbPageInfo)bindingContext.Model) ?? (new nbPageInfo());
+            nbPageInfo pageInfo = (nbPageInfo)bindingContext.Model ?? new nbPageInfo();
             var requestParams = controllerContext.HttpContext.Request.Params;
 
             #region ***获取页码，JqGrid pagepageNum pageSize orderField orderDirection***

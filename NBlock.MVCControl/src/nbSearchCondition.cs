@@ -19,40 +19,40 @@ namespace NBlock.MVCControl
         public void AddSearchItem(string controlName, string val)
         {
             string fieldName = "";
-            string OperaterType = "";
-            string OrGroupType = "";
-            string DataType = "";
+            string dataType = "";
+            string orGroup = "";
+            string operatorType = "";
 
             // "(" starts a segment of its own, and empty segments, such as the one after a
             // trailing delimiter, are dropped.
-            string[] controlType = controlName.Replace("(", ")(").Split(new[] { ']', ')', '}' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var item in controlType)
+            string[] segments = controlName.Replace("(", ")(").Split(new[] { ']', ')', '}' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var item in segments)
             {
                 if (char.IsLetterOrDigit(item[0]))
                     fieldName = item;
 
-                string v = item.Substring(1);
+                string content = item.Substring(1);
 
                 if (item[0] == '(')
-                    OperaterType = v;
+                    dataType = content;
 
                 if (item[0] == '[')
-                    DataType = v;
+                    operatorType = content;
 
                 if (item[0] == '{')
-                    OrGroupType = v;
+                    orGroup = content;
             }
 
             // Items with no "[" part are ignored, since OP is required.
-            if (string.IsNullOrEmpty(DataType)) return;
+            if (string.IsNullOrEmpty(operatorType)) return;
             if (!string.IsNullOrEmpty(fieldName))
             {
                 SearchConditionItem searchItem = new SearchConditionItem
                 {
                     Field = fieldName,
                     Value = val.Trim(),
-                    OrGroup = OrGroupType,
-                    OP = DataType
+                    OrGroup = orGroup,
+                    OP = operatorType
                 };
                 this.Items.Add(searchItem);
             }
@@ -63,7 +63,7 @@ namespace NBlock.MVCControl
     {
         public object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext)
         {
-            var Model = bindingContext.Model as nbSearchCondition ?? new nbSearchCondition();
+            var model = bindingContext.Model as nbSearchCondition ?? new nbSearchCondition();
             NameValueCollection formPost = controllerContext.HttpContext.Request.Params;
 
             // Structured fields are keys beginning with "[". A null key, such as a value posted
@@ -78,7 +78,7 @@ namespace NBlock.MVCControl
                 {
                     foreach (var item in formPost["qtype"].Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
                     {
-                        Model.Items.Add(new SearchConditionItem
+                        model.Items.Add(new SearchConditionItem
                         {
                             Field = item,
                             OP = "Like",
@@ -93,17 +93,17 @@ namespace NBlock.MVCControl
                 foreach (var key in allFormKeyName)
                 {
                     if (!key.StartsWith("[")) continue;
-                    string Val = formPost[key];
+                    string value = formPost[key];
                     // Fields left blank add no condition.
-                    if (string.IsNullOrEmpty(Val))
+                    if (string.IsNullOrEmpty(value))
                     {
                         continue;
                     }
-                    (Model as nbSearchCondition).AddSearchItem(key, Val);
+                    model.AddSearchItem(key, value);
                 }
             }
 
-            return Model;
+            return model;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace NBlock.MVCControl.Grid
         /// </summary>
         public static bool IsEnumColumn(string columnName)
         {
-            return columnName.IndexOf("$")>0;
+            return columnName.IndexOf(nbConstant.GRID_COLUMN_ENUM_KEY_SEPARATOR)>0;
         }
         public static string GetEnumColumnField(string columnName)
         {
@@ -30,7 +30,7 @@ namespace NBlock.MVCControl.Grid
             {
                 // For "Status$OrderState" this returns "Status". A name without "$" is returned
                 // unchanged.
-                return columnName.Split("$".ToCharArray())[0];
+                return columnName.Split(nbConstant.GRID_COLUMN_ENUM_KEY_SEPARATOR.ToCharArray())[0];
             }
             return columnName;
         }
@@ -40,7 +40,7 @@ namespace NBlock.MVCControl.Grid
             {
                 // For "Status$OrderState" this returns "OrderState". Only the text up to any
                 // second "$" is returned.
-                return columnName.Split("$".ToCharArray())[1];
+                return columnName.Split(nbConstant.GRID_COLUMN_ENUM_KEY_SEPARATOR.ToCharArray())[1];
             }
             return string.Empty;
         }

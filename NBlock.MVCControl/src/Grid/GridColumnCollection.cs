@@ -86,8 +86,7 @@ namespace NBlock.MVCControl.Grid
         public GridColumnSettings BindEnum(Expression<Func<T, object>> action, string enumKey, int width = 70)
         {
             // Binds with width 100 first, then overrides it with the given width (default 70).
-            var gridColumn = Bind(action, null, 100, true).Width(width).EnumKey(enumKey);
-            return gridColumn;
+            return Bind(action, null, 100, true).Width(width).EnumKey(enumKey);
         }
 
         /// <summary>

@@ -237,15 +237,15 @@ namespace NBlock.MVCControl.Grid
             
             //render searching columns
             gridOptions.AppendLine("searchitems:[");
-            int i2 = 0;
+            int itemIndex = 0;
             var advSearchColumns = data.GridColumns.Where(col => col.ColumnSettings.ColumnIsAdvancedSearch);
             int advSearchColumnsCount = advSearchColumns.Count();
             foreach (var col in advSearchColumns)
             {
                 actualColumn = col;
-                i2++;
+                itemIndex++;
                 gridOptions.AppendFormat("{{ display: '{0}', name: '{1}' }}", actualColumn.ColumnSettings.ColumnTitle, actualColumn.FieldName);
-                if (i2 < advSearchColumnsCount)
+                if (itemIndex < advSearchColumnsCount)
                 {
                     gridOptions.AppendLine(",");
                 }
@@ -255,11 +255,11 @@ namespace NBlock.MVCControl.Grid
 
             //render grid buttons
             gridOptions.AppendLine("buttons:[");
-            i2 = 0;
+            itemIndex = 0;
             int buttonsCount = data.GridButtons.Count();
             foreach (var btn in data.GridButtons)
             {
-                i2++;
+                itemIndex++;
                 gridOptions.Append("{");
                 if (!string.IsNullOrEmpty(btn.ButtonTitle))
                     gridOptions.AppendFormat("displayname:'{0}',", btn.ButtonTitle);//displayname: '增加', 
@@ -274,7 +274,7 @@ namespace NBlock.MVCControl.Grid
                 if (!string.IsNullOrEmpty(btn.ButtonOnPress))//onpress:clickformAdd
                     gridOptions.AppendFormat("onpress:{0},", btn.ButtonOnPress);
                 gridOptions.AppendFormat("name:'{0}'", btn.ButtonName).Append("}");
-                if (i2 < buttonsCount)
+                if (itemIndex < buttonsCount)
                 {
                     gridOptions.AppendLine(",");
                 }
@@ -298,12 +298,12 @@ namespace NBlock.MVCControl.Grid
 
             // render columns
             gridOptions.AppendLine("colModel:[");
-            i2 = 0;
+            itemIndex = 0;
             int columnsCount = data.GridColumns.Count;
             foreach (var column in data.GridColumns)
             {
                 actualColumn = column;
-                i2++;
+                itemIndex++;
                 gridOptions.Append("{");
                 if (!string.IsNullOrEmpty(actualColumn.FieldName))
                     gridOptions.AppendFormat("name:'{0}',", actualColumn.FieldName);
@@ -374,7 +374,7 @@ namespace NBlock.MVCControl.Grid
 
                 gridOptions.AppendFormat("display:'{0}'", actualColumn.ColumnSettings.ColumnTitle).Append("}");
 
-                if (i2 < columnsCount)
+                if (itemIndex < columnsCount)
                 {
                     gridOptions.AppendLine(",");
                 }
@@ -384,13 +384,12 @@ namespace NBlock.MVCControl.Grid
             gridOptions.AppendLine("]");
 
             gridOptions.AppendLine("});").AppendLine("});");
-            var gridRender = gridOptions.ToString();
-            return gridRender;
+            return gridOptions.ToString();
         }
 
         private GridColumn GetEnumTextColumn(GridColumn column)
         {
-            var col = new GridColumn(column.FieldName + "$" + column.ColumnSettings.ColumnEnumKey);
+            var col = new GridColumn(column.FieldName + nbConstant.GRID_COLUMN_ENUM_KEY_SEPARATOR + column.ColumnSettings.ColumnEnumKey);
             col.ColumnSettings.Width(column.ColumnSettings.ColumnWidth);
             col.ColumnSettings.Sortable(column.ColumnSettings.ColumnSortable);
             col.ColumnSettings.HeaderAlign(column.ColumnSettings.ColumnHeaderAlignment);
@@ -430,8 +429,8 @@ namespace NBlock.MVCControl.Grid
         private string GetAutoColumnWidth(GridSettings<T> data)
         {
             string width = data.GridWidth;
-            int i = data.GridColumns.Where(c => IsAutoColumn(c)).Count();
-            if (i > 1)
+            int autoColumnCount = data.GridColumns.Where(c => IsAutoColumn(c)).Count();
+            if (autoColumnCount > 1)
                 throw new Exception("自适应列只能有一列，请设置列宽！");
             
             foreach (var col in data.GridColumns)
@@ -489,7 +488,7 @@ namespace NBlock.MVCControl.Grid
         private string GetSearchControl(GridColumn column)
         {
             string result = string.Empty;
-            string defating1 = @"<p>
+            string searchFieldTemplate = @"<p>
                     <label for=""{0}"">{1}</label>
                     {2}</p>";
 
@@ -500,38 +499,34 @@ namespace NBlock.MVCControl.Grid
                     var enumListItem = DependencyResolver.Current.GetService<IEnumService>().GetEnumDataSource(column.ColumnSettings.ColumnEnumKey);
                     enumListItem.Insert(0, new SelectListItem() { Text = "<请选择>", Value = "" });
                     result = this.htmlHelper.DropDownList(column.FieldName, enumListItem).ForSearch(QueryMethod.Equal).ToHtmlString();
-                    result = string.Format(defating1, column.FieldName, column.ColumnSettings.ColumnTitle, result);
+                    result = string.Format(searchFieldTemplate, column.FieldName, column.ColumnSettings.ColumnTitle, result);
                 }
                 else if (column.ColumnSettings.ColumnSearchControlType == SearchControlType.DateBlock)
                 {
-                    string startDate = string.Empty;
-                    startDate = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput formatdate" }).ForSearch(QueryMethod.GreaterThanOrEqual).ToHtmlString();
+                    string startDate = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput formatdate" }).ForSearch(QueryMethod.GreaterThanOrEqual).ToHtmlString();
 
-                    startDate = string.Format(defating1, column.FieldName, column.ColumnSettings.ColumnTitle + "开始", startDate);
+                    startDate = string.Format(searchFieldTemplate, column.FieldName, column.ColumnSettings.ColumnTitle + "开始", startDate);
 
-                    string endDate = string.Empty;
-                    endDate = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput formatdate" }).ForSearch(QueryMethod.LessThanOrEqual).ToHtmlString();
-                    endDate = string.Format(defating1, column.FieldName + "End", column.ColumnSettings.ColumnTitle + "结束", endDate.Replace(@"id=""" + column.FieldName, @"id=""" + column.FieldName + "End"));
+                    string endDate = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput formatdate" }).ForSearch(QueryMethod.LessThanOrEqual).ToHtmlString();
+                    endDate = string.Format(searchFieldTemplate, column.FieldName + "End", column.ColumnSettings.ColumnTitle + "结束", endDate.Replace(@"id=""" + column.FieldName, @"id=""" + column.FieldName + "End"));
 
                     result = startDate + Environment.NewLine + endDate;
                 }
                 else if (column.ColumnSettings.ColumnSearchControlType == SearchControlType.NumberBlock)
                 {
-                    string numStart = string.Empty;
-                    numStart = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput textNumber" }).ForSearch(QueryMethod.GreaterThanOrEqual).ToHtmlString();
+                    string numStart = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput textNumber" }).ForSearch(QueryMethod.GreaterThanOrEqual).ToHtmlString();
 
-                    numStart = string.Format(defating1, column.FieldName, column.ColumnSettings.ColumnTitle + "大于", numStart);
+                    numStart = string.Format(searchFieldTemplate, column.FieldName, column.ColumnSettings.ColumnTitle + "大于", numStart);
 
-                    string numEnd = string.Empty;
-                    numEnd = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput textNumber" }).ForSearch(QueryMethod.LessThanOrEqual).ToHtmlString();
-                    numEnd = string.Format(defating1, column.FieldName + "End", column.ColumnSettings.ColumnTitle + "小于", numEnd.Replace(@"id=""" + column.FieldName, @"id=""" + column.FieldName + "End"));
+                    string numEnd = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput textNumber" }).ForSearch(QueryMethod.LessThanOrEqual).ToHtmlString();
+                    numEnd = string.Format(searchFieldTemplate, column.FieldName + "End", column.ColumnSettings.ColumnTitle + "小于", numEnd.Replace(@"id=""" + column.FieldName, @"id=""" + column.FieldName + "End"));
 
                     result = numStart + Environment.NewLine + numEnd;
                 }
                 else
                 {
                     result = this.htmlHelper.TextBox(column.FieldName, string.Empty, new { @class = "textInput" }).ForSearch(QueryMethod.Like).ToHtmlString();
-                    result = string.Format(defating1, column.FieldName, column.ColumnSettings.ColumnTitle, result);
+                    result = string.Format(searchFieldTemplate, column.FieldName, column.ColumnSettings.ColumnTitle, result);
                 }
             }
 
