@@ -3,7 +3,7 @@ namespace NBlock.Components.Excel
     public class ExcelConstant
     {
         /// <summary>
-        /// Must stay equal to the literal "default" used by ExcelTemplate and ExcelData.
+        /// The block of cells that carry no "detail." prefix, in ExcelTemplate and ExcelData.
         /// </summary>
         public const string DEFAULT_DETAIL_NAME = "default";
     }

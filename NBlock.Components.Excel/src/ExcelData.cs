@@ -18,7 +18,7 @@ namespace NBlock.Components.Excel
             // RepeatData and the "default" entry of RepeatDatas are the same table object, so rows
             // added under "default" show in both.
             this.RepeatData = new ImportTable();
-            this.RepeatDatas.Add("default", this.RepeatData);
+            this.RepeatDatas.Add(ExcelConstant.DEFAULT_DETAIL_NAME, this.RepeatData);
         }
         public IDictionary<string, ImportCellDesc> OnceData
         {
@@ -54,7 +54,7 @@ namespace NBlock.Components.Excel
         /// An unknown key creates a new table the first time it is used. Replacing RepeatData
         /// afterwards breaks the link to the "default" entry.
         /// </summary>
-        public void AddRow(ImportRow row, string repeatKey = "default") {
+        public void AddRow(ImportRow row, string repeatKey = ExcelConstant.DEFAULT_DETAIL_NAME) {
             if (!this.RepeatDatas.ContainsKey(repeatKey))
             {
                 this.RepeatDatas.Add(repeatKey, new ImportTable());

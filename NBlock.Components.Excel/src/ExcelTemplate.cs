@@ -21,7 +21,7 @@ namespace NBlock.Components.Excel
             this.Repeats = new List<RepeatImport>();
             // A "default" block is always the first entry, and GetTemplate relies on that
             // ordering.
-            this.Repeats.Add(new RepeatImport() { DetailName = "default" });
+            this.Repeats.Add(new RepeatImport() { DetailName = ExcelConstant.DEFAULT_DETAIL_NAME });
         }
         public ExcelMetadata Metadata
         {

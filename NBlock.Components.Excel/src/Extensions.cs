@@ -11,7 +11,7 @@ namespace NBlock.Components.Excel
         /// 将excel数据行映射成实体
         /// </summary>
         /// <typeparam name="T">映射实体</typeparam>
-        /// <param name="Row">数据行</param>
+        /// <param name="row">数据行</param>
         /// <returns></returns>
         public static T ToEntity<T>(this ImportRow row, T entity = null) where T : class
         {
@@ -29,24 +29,22 @@ namespace NBlock.Components.Excel
         /// </summary>
         /// <typeparam name="T">实体类型</typeparam>
         /// <param name="entity"></param>
-        /// <param name="GetValue">根据属性名称，获取属性值方法</param>
+        /// <param name="getValue">根据属性名称，获取属性值方法</param>
         /// <returns></returns>
-        private static T CreateEntity<T>(T entity, Func<string, string> GetValue) where T : class
+        private static T CreateEntity<T>(T entity, Func<string, string> getValue) where T : class
         {
-            List<string> poNamelist = new List<string>();
             T entityT = entity ?? Activator.CreateInstance<T>();
             //映射实体属性，通过FieldName查找EXCEL表格内容，并赋值给Property
             PropertyInfo[] poList = entityT.GetType().GetProperties();
             //逐一对实体属性赋值
             foreach (PropertyInfo po in poList)
             {
-                string excelValue = GetValue.Invoke(po.Name);
+                string excelValue = getValue.Invoke(po.Name);
                 // A null value means no such column exists. An empty string still sets string
                 // properties, but other types skip it.
                 if (excelValue != null)
                 {
-                    poNamelist.Add(po.Name);
-                    if ((po.PropertyType.FullName == "System.String"))
+                    if (po.PropertyType.FullName == "System.String")
                     {
                         po.SetValue(entityT, excelValue, null);
                     }

@@ -9,22 +9,22 @@ namespace NBlock.Components.Excel
     /// </summary>
     public class ImportRow
     {
-        private IList<ImportCellDesc> data;
+        private IList<ImportCellDesc> cells;
         /// <summary>
         /// A row holds only the cells that had non-empty values. Missing fields are absent rather
         /// than stored as empty.
         /// </summary>
         public ImportRow()
         {
-            this.data = new List<ImportCellDesc>();
+            this.cells = new List<ImportCellDesc>();
         }
         /// <summary>
         /// 数据行内Cell列表
         /// </summary>
         public IList<ImportCellDesc> Cells
         {
-            get { return this.data; }
-            set { this.data = value; }
+            get { return this.cells; }
+            set { this.cells = value; }
         }
         /// <summary>
         /// 通过Key获取Value

@@ -4,10 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Configuration;
-using Ninject;
-using Ninject.Modules;
 using NBlock.Core;
-using NBlock.Core.Ioc;
 using NPOI.SS.UserModel;
 using NPOI.HSSF.UserModel;
 
@@ -75,12 +72,10 @@ namespace NBlock.Components.Excel
             ISheet sheet = workbook.GetSheetAt(0);
             foreach (var item in excelTemplate.Repeats)
             {
-                int startRowIndex = item.StartRowIndex;
-                int index = startRowIndex;
                 // A block is read until a row whose start-column value equals EndCode, or else
                 // until the last row. Blank rows are read too, but they are dropped because they
                 // yield no cells.
-                for (; index <= sheet.LastRowNum; index++)
+                for (int index = item.StartRowIndex; index <= sheet.LastRowNum; index++)
                 {
                     string startValue = GetCellValue(sheet.GetRow(index), item.StartColIndex);
                     // EndCode is never set by GetTemplate, so it is null. Equals(null) is then
@@ -90,13 +85,12 @@ namespace NBlock.Components.Excel
                         break;//读取结束
                     }
                     ImportRow row = new ImportRow();
-                    foreach (var info in item.Cells)
+                    foreach (var cellInfo in item.Cells)
                     {
-                        CellInfo cellInfo = info;
-                        ImportCellDesc dec = GetImportCellDesc(sheet.GetRow(index), cellInfo);
-                        if (dec != null)
+                        ImportCellDesc cellDesc = GetImportCellDesc(sheet.GetRow(index), cellInfo);
+                        if (cellDesc != null)
                         {
-                            row.Cells.Add(dec);
+                            row.Cells.Add(cellDesc);
                         }
                     }
                     // A row is only kept if at least one of its mapped cells had a non-empty
@@ -106,9 +100,8 @@ namespace NBlock.Components.Excel
                 }
             }
 
-            foreach (var item in excelTemplate.Once.Cells)
+            foreach (var cellInfo in excelTemplate.Once.Cells)
             {
-                CellInfo cellInfo = item;
                 // The row overload converts numeric, date and boolean cells to text.
                 string value = GetCellValue(sheet.GetRow(cellInfo.RowIndex), cellInfo.ColIndex);
                 if (!string.IsNullOrEmpty(value))
@@ -161,7 +154,7 @@ namespace NBlock.Components.Excel
                 var row = sheet.GetRow(index);
                 if (row == null)
                     continue;
-                int columns = (int)row.LastCellNum;
+                int columns = row.LastCellNum;
                 for (int colIndex = 0; colIndex < columns; colIndex++)
                 {
                     var cell = row.GetCell(colIndex);
@@ -259,7 +252,7 @@ namespace NBlock.Components.Excel
                         case CellType.Error://错误值，如#DIV/0!
                             return FormulaError.ForInt(cell.ErrorCellValue).String;
                         default:
-                            return cell.StringCellValue.ToString();
+                            return cell.StringCellValue;
                     }
                 }
             }
@@ -276,14 +269,13 @@ namespace NBlock.Components.Excel
             }
             return null;
         }
-        private string GetValue(CellInfo cellinfo, string value)
+        private string GetValue(CellInfo cellInfo, string value)
         {
-            string Value = value;
-            if (!string.IsNullOrEmpty(cellinfo.EnumKey))
+            if (!string.IsNullOrEmpty(cellInfo.EnumKey))
             {
-                Value = enumService.GetEnumValue(cellinfo.EnumKey, value);
+                value = enumService.GetEnumValue(cellInfo.EnumKey, value);
             }
-            return Value;
+            return value;
         }
 
         /// <summary>

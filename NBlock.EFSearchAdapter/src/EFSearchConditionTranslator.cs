@@ -36,8 +36,8 @@ namespace NBlock.EFSearchAdapter
 
                 // Lists every requested field, including duplicates, so the message shows what was
                 // asked for. The original exception stays as the inner exception.
-                var propertys = where.Items.Select(item => item.Field).ToArray();
-                throw new ORMException(string.Format("请检查查询字段是否正确！查询字段有：{0}", string.Join("，", propertys)), e);
+                var fields = where.Items.Select(item => item.Field).ToArray();
+                throw new ORMException(string.Format("请检查查询字段是否正确！查询字段有：{0}", string.Join("，", fields)), e);
             }
         }
     }
