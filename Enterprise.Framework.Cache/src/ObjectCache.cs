@@ -110,7 +110,7 @@ namespace Enterprise.Framework.Cache
         public static TCacheObject GetFromCache(string key)
         {
             String currentKey = CurrentCacheKey_Prefix + key;
-            return (TCacheObject)CurrentCache.Get(currentKey);
+            return CurrentCache.Get(currentKey);
         }
 
         public static void Remove(string key)

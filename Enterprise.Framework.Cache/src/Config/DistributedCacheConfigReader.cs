@@ -17,9 +17,9 @@ namespace Enterprise.Framework.Cache.Config
         /// </summary>
         public object Create(object parent, object configContext, System.Xml.XmlNode section)
         {
-            lock (typeof(Enterprise.Framework.Cache.Config.DistributedCacheConfigReader))
+            lock (typeof(DistributedCacheConfigReader))
             {
-                return (System.Object)section;
+                return section;
             }
         }
 
@@ -31,15 +31,15 @@ namespace Enterprise.Framework.Cache.Config
         {
             // Throws NullReferenceException when the section is not configured, since sections is
             // used without a check.
-            XmlNode sections = System.Configuration.ConfigurationSettings.GetConfig("Enterprise.DistributedCache") as XmlNode;
-            List<string> ServerList = new List<string>();
+            XmlNode sections = System.Configuration.ConfigurationSettings.GetConfig(SectionName) as XmlNode;
+            List<string> serverList = new List<string>();
             foreach (XmlNode node in sections.ChildNodes)
             {
                 if (node.NodeType == XmlNodeType.Element && node.Name == "Server")
                 {
                     // A Server element without a Value attribute throws here.
                     string value = node.Attributes["Value"].Value.Trim();
-                    ServerList.Add(value);
+                    serverList.Add(value);
                 }
                 else if (node.NodeType == XmlNodeType.Element && node.Name == "Pool")
                 {
@@ -63,7 +63,7 @@ namespace Enterprise.Framework.Cache.Config
             }
             // Servers are set once, after all elements are read, so their order in the file is the
             // order passed to the pool.
-            pool.SetServers(ServerList.ToArray());
+            pool.SetServers(serverList.ToArray());
 
         }
 
