@@ -21,28 +21,28 @@ namespace Enterprise.Framework.Core.Config
         {
             lock (typeof(FrameImplementConfigReader))
             {
-                string _Name;
-                TypeInfo _Info;
-                IDictionary<string, TypeInfo> _ClassDic = new Dictionary<string, TypeInfo>();
+                string name;
+                TypeInfo info;
+                IDictionary<string, TypeInfo> classDic = new Dictionary<string, TypeInfo>();
                 foreach (XmlNode node in section.ChildNodes)
                 {
                     if (node.NodeType == XmlNodeType.Element && node.Name == "Interface")
                     {
                         // Every Interface element must carry Name, ImplClass and Assembly
                         // attributes, or a null reference is thrown.
-                        _Name = node.Attributes["Name"].Value.Trim();
+                        name = node.Attributes["Name"].Value.Trim();
 
-                        _Info = new TypeInfo();
-                        _Info.TypeName = node.Attributes["ImplClass"].Value.Trim();
-                        _Info.AssemblyName = node.Attributes["Assembly"].Value.Trim();
+                        info = new TypeInfo();
+                        info.TypeName = node.Attributes["ImplClass"].Value.Trim();
+                        info.AssemblyName = node.Attributes["Assembly"].Value.Trim();
 
                         // A repeated Name throws ArgumentException, so the whole section fails to
                         // load.
-                        _ClassDic.Add(_Name, _Info);
+                        classDic.Add(name, info);
                     }
                 }
 
-                return _ClassDic;
+                return classDic;
             }
         }
 

@@ -19,21 +19,21 @@ namespace Enterprise.Framework.Core.Config
         {
             lock (typeof(InitializationConfigReader))
             {
-                TypeInfo _Info;
-                IList<TypeInfo> _InitList = new List<TypeInfo>();
+                TypeInfo info;
+                IList<TypeInfo> initList = new List<TypeInfo>();
                 foreach (XmlNode node in section.ChildNodes)
                 {
                     if (node.NodeType == XmlNodeType.Element && node.Name == "Initialization")
                     {
-                        _Info = new TypeInfo();
-                        _Info.TypeName = node.Attributes["ImplClass"].Value.Trim();
-                        _Info.AssemblyName = node.Attributes["Assembly"].Value.Trim();
+                        info = new TypeInfo();
+                        info.TypeName = node.Attributes["ImplClass"].Value.Trim();
+                        info.AssemblyName = node.Attributes["Assembly"].Value.Trim();
 
-                        _InitList.Add(_Info);
+                        initList.Add(info);
                     }
                 }
 
-                return _InitList;
+                return initList;
             }
         }
 

@@ -28,11 +28,11 @@ namespace Enterprise.Framework.Core.Context
                     if (_ContextObjects.ContainsKey(key))
                         return _ContextObjects[key];
 
-                    DefaultContext _DefaultContext = new DefaultContext();
+                    DefaultContext context = new DefaultContext();
                     // 将实例存入缓存
-                    _ContextObjects.Add(key, _DefaultContext);
+                    _ContextObjects.Add(key, context);
 
-                    return _DefaultContext;
+                    return context;
                 }
             }
         }

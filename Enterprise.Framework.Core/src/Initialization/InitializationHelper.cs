@@ -15,14 +15,14 @@ namespace Enterprise.Framework.Core.Initialization
         {
             // Startup routines run in the order listed in configuration; any type that fails to
             // create stops the loop and later entries never run.
-            foreach (Enterprise.Framework.Core.Common.TypeInfo _TypeInfo in InitializationConfigReader.InitSettings)
+            foreach (Enterprise.Framework.Core.Common.TypeInfo typeInfo in InitializationConfigReader.InitSettings)
             {
-                object _Instance = InstanceCreator.CreateObjectInstance(_TypeInfo, new object[0]);
+                object instance = InstanceCreator.CreateObjectInstance(typeInfo, new object[0]);
                 // Types that do not implement IInitialization are still instantiated, then
                 // ignored.
-                if (_Instance is IInitialization)
+                if (instance is IInitialization)
                 {
-                    (_Instance as IInitialization).Init();
+                    (instance as IInitialization).Init();
                 }
             }
         }
