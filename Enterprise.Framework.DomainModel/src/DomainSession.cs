@@ -51,8 +51,7 @@ namespace Enterprise.Framework.DomainModel
         /// </summary>
         public static IDomainSession CreateNewSession()
         {
-            IDomainSession session = new TChildSession();
-            return session;
+            return new TChildSession();
         }
 
         public virtual Repositories.IEntityRepository<TEntity> CreateEntityRepository<TEntity>() where TEntity : class, IEntity
@@ -78,15 +77,13 @@ namespace Enterprise.Framework.DomainModel
 
         public void SaveChanges()
         {
-            var objectContext = this.ObjectContext;
-            objectContext.SaveChanges();
+            this.ObjectContext.SaveChanges();
         }
         public void Dispose()
         {
-            var objectContext = this.ObjectContext;
             // Also removes the shared key when it holds this session, so the next CurrentSession
             // call builds a new session instead of returning a disposed one.
-            objectContext.Dispose();
+            this.ObjectContext.Dispose();
             var key = DomainModelResource.Framework_Context_DomainSessionKey_Prefix + typeof(TObjectContext).FullName;
             var context = FrameContextManager.GetFrameContext();
             if (context.GetItem(key) == this)

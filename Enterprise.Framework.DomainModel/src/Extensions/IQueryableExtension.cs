@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using System.Reflection.Emit;
 
 using Enterprise.Framework.Core.Exceptions;
 using Enterprise.Framework.DomainModel.Resource;
@@ -16,7 +15,7 @@ namespace Enterprise.Framework.DomainModel.Extensions
     public static class IQueryableExtension
     {
         private static MethodInfo orderbyInfo = null;
-        private static MethodInfo orderbyDecInfo = null;
+        private static MethodInfo orderbyDescendingInfo = null;
 
         public static IQueryable<T> OrderBy<T>(this IQueryable<T> query, string property)
             where T : class
@@ -24,15 +23,15 @@ namespace Enterprise.Framework.DomainModel.Extensions
             Type type = typeof(T);
             // The lookup is case-sensitive and public-instance only; an unknown name throws
             // FrameException instead of failing later inside the query provider.
-            PropertyInfo propertyType = type.GetProperty(property);
-            if (propertyType == null)
+            PropertyInfo propertyInfo = type.GetProperty(property);
+            if (propertyInfo == null)
             {
-                string errMsg = string.Format(DomainModelResource.IQueryableExtension_Property_NotFount, type.FullName, property);
+                string errMsg = string.Format(DomainModelResource.IQueryableExtension_Property_NotFound, type.FullName, property);
                 throw new FrameException(errMsg);
             }
             // The property's own type becomes the TKey argument, so the generic Queryable.OrderBy
             // matches the lambda's return type exactly.
-            Type type2 = propertyType.PropertyType;
+            Type propertyType = propertyInfo.PropertyType;
             ParameterExpression parameterExpression = Expression.Parameter(type, "o");
             MemberExpression memberExpression = Expression.Property(parameterExpression, property);
             LambdaExpression lambdaExpression = Expression.Lambda(memberExpression, new ParameterExpression[] { parameterExpression });
@@ -50,7 +49,7 @@ namespace Enterprise.Framework.DomainModel.Extensions
                             && x.GetParameters().Length == 2;
                     });
             }
-            MethodInfo generic = orderbyInfo.MakeGenericMethod(new Type[] { type, type2 });
+            MethodInfo generic = orderbyInfo.MakeGenericMethod(new Type[] { type, propertyType });
             // Invoking Queryable.OrderBy keeps the sort inside the expression tree, so it runs in
             // the store and not in memory.
             return generic.Invoke(null, new Object[] { query, lambdaExpression }) as IQueryable<T>;
@@ -59,29 +58,29 @@ namespace Enterprise.Framework.DomainModel.Extensions
         public static IQueryable<T> OrderByDescending<T>(this IQueryable<T> query, string property)
         {
             Type type = typeof(T);
-            PropertyInfo propertyType = type.GetProperty(property);
-            if (propertyType == null)
+            PropertyInfo propertyInfo = type.GetProperty(property);
+            if (propertyInfo == null)
             {
-                string errMsg = string.Format(DomainModelResource.IQueryableExtension_Property_NotFount, type.FullName, property);
+                string errMsg = string.Format(DomainModelResource.IQueryableExtension_Property_NotFound, type.FullName, property);
                 throw new FrameException(errMsg);
             }
-            Type type2 = propertyType.PropertyType;
+            Type propertyType = propertyInfo.PropertyType;
             ParameterExpression parameterExpression = Expression.Parameter(type, "o");
             MemberExpression memberExpression = Expression.Property(parameterExpression, property);
             LambdaExpression lambdaExpression = Expression.Lambda(memberExpression, new ParameterExpression[] { parameterExpression });
             // Cached separately from the ascending method because the two names resolve to
             // different MethodInfo objects.
-            if (orderbyDecInfo == null)
+            if (orderbyDescendingInfo == null)
             {
                 MethodInfo[] methodInfos = typeof(Queryable).GetMethods();
-                orderbyDecInfo = methodInfos.Single<MethodInfo>(
+                orderbyDescendingInfo = methodInfos.Single<MethodInfo>(
                     (x) =>
                     {
                         return x.Name == "OrderByDescending"
                             && x.GetParameters().Length == 2;
                     });
             }
-            MethodInfo generic = orderbyDecInfo.MakeGenericMethod(new Type[] { type, type2 });
+            MethodInfo generic = orderbyDescendingInfo.MakeGenericMethod(new Type[] { type, propertyType });
             return generic.Invoke(null, new Object[] { query, lambdaExpression }) as IQueryable<T>;
         }
     }

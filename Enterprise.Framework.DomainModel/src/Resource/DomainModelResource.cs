@@ -8,7 +8,7 @@ namespace Enterprise.Framework.DomainModel.Resource
         /// <summary>
         /// {0}：类型全名，{1}：属性名
         /// </summary>
-        internal const string IQueryableExtension_Property_NotFount = "类型 {0} 中不存在属性 {1}";
+        internal const string IQueryableExtension_Property_NotFound = "类型 {0} 中不存在属性 {1}";
 
         internal const string Framework_Context_DomainSessionKey_Prefix = "Enterprise.Framework.DomainSession_";
 

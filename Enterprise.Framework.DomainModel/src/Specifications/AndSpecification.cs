@@ -20,8 +20,8 @@ namespace Enterprise.Framework.DomainModel.Specifications
             var left = replacer.Replace(Left.GetExpression().Body);
             var right = replacer.Replace(Right.GetExpression().Body);
 
-            var arbg = Expression.AndAlso(left, right);
-            var lambda = Expression.Lambda<Func<TEntity, bool>>(arbg, paramExpr);
+            var body = Expression.AndAlso(left, right);
+            var lambda = Expression.Lambda<Func<TEntity, bool>>(body, paramExpr);
 
             return lambda;
         }
