@@ -48,9 +48,9 @@ namespace Enterprise.Framework.Frame.Container
             }
             else if (type.IsClass)
             {
-                var temp = typeof(TValidType);
+                var validType = typeof(TValidType);
                 // A class contract is met by that exact class or any subclass of it.
-                valid = temp.Equals(type) || temp.IsSubclassOf(type);
+                valid = validType.Equals(type) || validType.IsSubclassOf(type);
             }
             if (!valid)
             {
@@ -65,7 +65,7 @@ namespace Enterprise.Framework.Frame.Container
         {
             // Every resolved object gets trace logging, policy injection and virtual-method
             // interception, so only virtual members are intercepted.
-            var flag = new Microsoft.Practices.Unity.InjectionMember[]
+            var injectionMembers = new Microsoft.Practices.Unity.InjectionMember[]
             {              
                 //日志、方法trace
                 new InterceptionBehavior(new MethodTraceLogBehavior()),
@@ -74,7 +74,7 @@ namespace Enterprise.Framework.Frame.Container
                 //虚方法拦截
                 new Interceptor<VirtualMethodInterceptor>()
             };
-            return flag;
+            return injectionMembers;
         }
     }
 

@@ -16,7 +16,7 @@ namespace Enterprise.Framework.Frame.Container
         {
             // Same interception setup as the layer containers, so default-registered objects are
             // logged and intercepted the same way.
-            var flag = new Microsoft.Practices.Unity.InjectionMember[]
+            var injectionMembers = new Microsoft.Practices.Unity.InjectionMember[]
             {              
                 //日志、方法trace
                 new InterceptionBehavior(new MethodTraceLogBehavior()),
@@ -25,7 +25,7 @@ namespace Enterprise.Framework.Frame.Container
                 //虚方法拦截
                 new Interceptor<VirtualMethodInterceptor>()
             };
-            return flag;
+            return injectionMembers;
         }
     }
 }
