@@ -13,9 +13,9 @@ namespace NBlock.Log
         /// </summary>
         protected override void OnException(ExceptionContext filterContext)
         {
-            string ServerConnection = ConfigurationManager.AppSettings[@"ServerConnection"];
-            string LogDatabase = ConfigurationManager.AppSettings[@"LogDatabase"];
-            var store = new MongoDbStorage(@"", ServerConnection, LogDatabase);
+            string serverConnection = ConfigurationManager.AppSettings[@"ServerConnection"];
+            string logDatabase = ConfigurationManager.AppSettings[@"LogDatabase"];
+            var store = new MongoDbStorage(@"", serverConnection, logDatabase);
 
             Exception exception = filterContext.Exception;
             var profiler = MiniProfiler.Current;

@@ -3,7 +3,6 @@ using System.Configuration;
 using System.Web;
 using System.Web.Mvc;
 using StackExchange.Profiling; 
-using NBlock.Log;
 
 namespace NBlock.Log
 {
@@ -15,10 +14,10 @@ namespace NBlock.Log
         /// </summary>
         public override void OnException(ExceptionContext filterContext)
         {
-            string ServerConnection = ConfigurationManager.AppSettings[@"ServerConnection"];
-            string LogDatabase = ConfigurationManager.AppSettings[@"LogDatabase"];
+            string serverConnection = ConfigurationManager.AppSettings[@"ServerConnection"];
+            string logDatabase = ConfigurationManager.AppSettings[@"LogDatabase"];
 
-            var store = new MongoDbStorage(@"", ServerConnection, LogDatabase);
+            var store = new MongoDbStorage(@"", serverConnection, logDatabase);
 
             // Only one level is unwrapped; deeper inner exceptions are not followed.
             Exception exception = filterContext.Exception.InnerException ?? filterContext.Exception;

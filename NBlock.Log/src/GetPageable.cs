@@ -25,33 +25,31 @@ namespace NBlock.Log
             IMongoQuery query = Query.Exists(@"_id");
             if (where != null && where.Items.Count > 0)
             {
-                IMongoQuery[] mqs = new IMongoQuery[where.Items.Count];
+                IMongoQuery[] matches = new IMongoQuery[where.Items.Count];
                 for (int i = 0; i < where.Items.Count; i++)
                 {
-                    SearchConditionItem cd = where.Items[i];
+                    SearchConditionItem item = where.Items[i];
                     // Each condition is a substring match on its field; escaping makes the value
                     // match literally, not as a pattern.
-                    mqs[i] = Query.Matches(cd.Field, new BsonRegularExpression(Regex.Escape(cd.Value.ToString())));
+                    matches[i] = Query.Matches(item.Field, new BsonRegularExpression(Regex.Escape(item.Value.ToString())));
                 }
                 // Conditions are combined with OR, so a record matching any one field is returned.
-                query = Query.Or(mqs);
+                query = Query.Or(matches);
             }
 
-            IQueryable<T> pg = Coll.Find(query).AsQueryable();
+            IQueryable<T> documents = Coll.Find(query).AsQueryable();
             if (predicate != null)
-                pg = pg.Where(predicate);
+                documents = documents.Where(predicate);
 
             // PageIndex starts at zero: index 2 with size 20 skips 40 records and takes 20.
-            IQueryable<T> row = pg.Skip(pager.PageIndex * pager.PageSize).Take(pager.PageSize);
+            IQueryable<T> page = documents.Skip(pager.PageIndex * pager.PageSize).Take(pager.PageSize);
 
-            Pageable<T> ret = new Pageable<T>
+            return new Pageable<T>
             {
-                Page = row.AsQueryable<T>(),
-                Total = pg.Count(),
-                Summary = GetSummary(pager,row.AsQueryable<T>())
+                Page = page,
+                Total = documents.Count(),
+                Summary = GetSummary(pager, page)
             };
-
-            return ret;
         }
 
         public Pageable<T> GetPage(MongoCollection<T> Coll, nbPageInfo pager,   nbSearchCondition where = null)
@@ -65,18 +63,18 @@ namespace NBlock.Log
         /// </summary>
         Dictionary<string, object> GetSummary(PageInfo pageInfo, IQueryable<T> query)
         {
-            Dictionary<string, object> ret = new Dictionary<string, object>();
+            Dictionary<string, object> summary = new Dictionary<string, object>();
             if (pageInfo.SummaryItems.Count > 0)
             {
                 foreach (SummaryItem item in pageInfo.SummaryItems)
                 {
-                    if (!ret.ContainsKey(item.Member))
+                    if (!summary.ContainsKey(item.Member))
                     {
-                        ret[item.Member] = query.Summary<T>(item.Method, item.Member)??0;
+                        summary[item.Member] = query.Summary<T>(item.Method, item.Member)??0;
                     }
                 }
             }
-            return ret;
+            return summary;
         }
 
 

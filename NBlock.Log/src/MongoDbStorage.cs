@@ -157,16 +157,16 @@ namespace NBlock.Log
         {
             if (t.HasSqlTimings)
             {
-                foreach (var duration in t.SqlTimings)
+                foreach (var sqlTiming in t.SqlTimings)
                 {
-                    SaveSql(profiler, duration);
+                    SaveSql(profiler, sqlTiming);
                 }
             }
             if (t.HasChildren)
             {
-                foreach (var duration in t.Children)
+                foreach (var child in t.Children)
                 {
-                    SaveSqlTiming(profiler, duration);
+                    SaveSqlTiming(profiler, child);
                 }
             }
         }
@@ -189,23 +189,19 @@ namespace NBlock.Log
             SqlLog.Insert<SqlLogPoco>(sqllog);
         }
 
-        private string ResetSql(string Sql, SqlTiming s)
+        private string ResetSql(string sql, SqlTiming s)
         {
             if (s.Parameters != null && s.Parameters.Count > 0)
             {
-                string v = "", v1 = "";
-
                 // Plain text replacement, longer names first, so "@p1" is not replaced inside
                 // "@p10".
                 foreach (var p in s.Parameters.OrderByDescending(t => t.Name.Length))
                 {
-                    v = Truncate(p.Name, 150);
-                    v1 = p.Value;
-                    Sql = Sql.Replace(v, "'" + v1 + "'");
+                    sql = sql.Replace(Truncate(p.Name, 150), "'" + p.Value + "'");
                 }
             }
 
-            return Sql;
+            return sql;
         }
  
         protected override DbConnection GetConnection()
